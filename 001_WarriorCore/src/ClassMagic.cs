@@ -127,7 +127,7 @@ public static class ClassMagic
     /// </summary>
     public static float Duration(Progression s, ClassSpell spell) => spell.Id == "q_vanish" ? 6 + (s.Has("q_van_deep") ? 3 : 0) : spell.Id == "n_clear" ? 8 + (s.Has("n_clear_long") ? 3 : 0) : 8;
     public static int Openings(Progression s) => s.Has("q_van_twin") ? 2 : 1;
-    public static bool NeedsProjectile(ClassSpell spell) => spell.Kind is SpellKind.Average or SpellKind.Volley or SpellKind.Chain or SpellKind.Nova or SpellKind.Pierce;
+    public static bool NeedsProjectile(ClassSpell spell) => spell.Kind is SpellKind.Bolt or SpellKind.Volley or SpellKind.Chain or SpellKind.Nova or SpellKind.Pierce;
     public static bool Animated(ClassSpell spell) => spell.Kind is not SpellKind.Warcry and not SpellKind.Guard and not SpellKind.Vanish and not SpellKind.Focus && !spell.SummonCommand;
     /// <summary>
     /// Returns the first unmet weapon requirement as a message shown to the player, or null when

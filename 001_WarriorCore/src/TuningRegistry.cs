@@ -26,7 +26,6 @@ public static partial class Tuning
             // The counts are discarded; these properties are evaluated only for the side effects
             // of building them.
             _ = c.Talents.Count; _ = ClassMagic.Spells(c.Id).Count;
-            Equipment.RegisterSettings(c.Id);
             foreach (var resource in new[] { "Health", "Stamina" })
             {
                 Define($"Resources.{c.Id}/Base{resource}", 0f, 0f, 10000f, $"Flat class {resource} bonus, added to food and purchased talents.");

@@ -420,7 +420,7 @@ public static class VikingTrees
             var root = byId[fork.Parent];
             // When a parent has no entry yet, TryGetValue leaves sibling at 0. The increment then
             // numbers each fork under the same parent 1, 2, … in the order the forks are declared.
-            // That number becomes ForkOrder.
+            // That number becomes laneIndex.
             forkCounts.TryGetValue(fork.Parent, out var sibling);
             forkCounts[fork.Parent] = ++sibling;
             // Fork nodes form a chain. The first node hangs off the trunk parent and each later
@@ -433,7 +433,7 @@ public static class VikingTrees
                     root.Branch, root.Tier + 1 + i,
                     node.Bonus == Bonus.MaximumHealth ? node.Amount : 0,
                     node.Bonus == Bonus.MaximumStamina ? node.Amount : 0,
-                    i == fork.Nodes.Length - 1, Lane: fork.Lane, ForkOrder: sibling));
+                    i == fork.Nodes.Length - 1, lane: fork.Lane, laneIndex: sibling));
                 previous = node.Id;
             }
         }
