@@ -2,8 +2,6 @@ using System.IO;
 using System.Linq;
 using BepInEx;
 using Jotunn.Configs;
-using Jotunn.Entities;
-using Jotunn.Extensions;
 using Jotunn.Managers;
 using Jotunn.Utils;
 using UnityEngine;

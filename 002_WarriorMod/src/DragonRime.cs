@@ -1,6 +1,5 @@
 using HarmonyLib;
 using Jotunn.Configs;
-using Jotunn.Extensions;
 using Jotunn.Managers;
 using Jotunn.Utils;
 using UnityEngine;

@@ -2,7 +2,6 @@ using System;
 using System.Globalization;
 using HarmonyLib;
 using Jotunn.Configs;
-using Jotunn.Extensions;
 using Jotunn.Managers;
 using Jotunn.Utils;
 using UnityEngine;

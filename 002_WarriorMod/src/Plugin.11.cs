@@ -4,8 +4,6 @@ using System.ComponentModel;
 using BepInEx;
 using HarmonyLib;
 using Jotunn.Configs;
-using Jotunn.Entities;
-using Jotunn.Extensions;
 using Jotunn.Managers;
 using Jotunn.Utils;
 using TMPro;
@@ -452,7 +450,7 @@ public sealed partial class Plugin : BaseUnityPlugin
             c.GetComponent<ZNetView>().GetZDO().GetZDOID(SummonOwner) ==
                 player.GetZDOID() && c.GetHealth() > 0);
     private static float BloodReach(WarlockTuning tune, ClassSpell spell) => spell.Kind switch
-    { SpellKind.Siphon => tune.SiphonRange, SpellKind.Curse => tune.CurseRange, _ => 20f };
+    { SpellKind.Siphon => tune.SiphonRange, SpellKind.Wither => tune.CurseRange, _ => 20f };
     private bool CheckBloodCast(Player player, ClassSpell spell)
     {
         RegisterBloodEffects();
@@ -461,9 +459,9 @@ public sealed partial class Plugin : BaseUnityPlugin
             return false;
         }
         var tune = new WarlockTuning(_state);
-        if (spell.Kind is SpellKind.SummonGuardian or SpellKind.SummonArcher &&
+        if (spell.Kind is SpellKind.Guardian or SpellKind.Archer &&
             !BloodSpawnPoint(player, out _)) { Notify("Find clear ground nearby to summon."); return false; }
-        if (spell.Kind is SpellKind.Siphon or SpellKind.Curse)
+        if (spell.Kind is SpellKind.Siphon or SpellKind.Wither)
         {
             float reach = BloodReach(tune, spell);
             Character target = BloodTarget(player, reach);
@@ -473,7 +471,7 @@ public sealed partial class Plugin : BaseUnityPlugin
             _bloodAimed = target.GetZDOID();
         }
         // A blood ward is refused while any shield effect is active, because the two do not stack.
-        if (spell.Kind == SpellKind.BloodWard && player.GetSEMan().GetStatusEffects().Any(
+        if (spell.Kind == SpellKind.Ward && player.GetSEMan().GetStatusEffects().Any(
             s => s is SE_Shield)) { Notify("Your existing magic barrier already protects you."); return false; }
         return true;
     }

@@ -9,7 +9,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using BepInEx;
 using Jotunn;
-using Jotunn.Entities;
 using Jotunn.Managers;
 using Jotunn.Utils;
 using Warrior.Core;
@@ -108,13 +107,13 @@ namespace Warrior.Mod
             var blood = player.GetSkillLevel(Skills.SkillType.BloodMagic);
             item.m_shared.m_attack.m_triggerEffect.Create(player.GetCenterPoint(), player.transform.rotation, null, 1f, -1, player.GetZDOID());
             item.m_shared.m_triggerEffect.Create(player.GetCenterPoint(), player.transform.rotation, null, 1f, -1, player.GetZDOID());
-            if (spell.Kind == SpellKind.BloodSummon || spell.Kind == SpellKind.RangedSummon)
+            if (spell.Kind == SpellKind.Guardian || spell.Kind == SpellKind.Archer)
             {
                 var summon = item.m_shared.m_attack.m_attackProjectile.GetComponent<SpawnAbility>();
                 if (tune.EndlessRites) this.RestoreBloodSummons(player);
                 // Twin raising only applies when both archers fit: with 3 slots and 1 summon out,
                 // 1+1 < 3 gives two casts; with 2 out, 3 < 3 fails and only one rises.
-                var count = spell.Kind == SpellKind.RangedSummon && tune.TwinRaising && BloodSummons(player) + 1 < tune.SummonSlots ? 2 : 1;
+                var count = spell.Kind == SpellKind.Archer && tune.TwinRaising && BloodSummons(player) + 1 < tune.SummonSlots ? 2 : 1;
                 for (var cast = 0; cast < count; cast++)
                 {
                     if (!BloodSpawnPoint(player, out var at))
@@ -139,7 +138,7 @@ namespace Warrior.Mod
                     // oldest summon.
                     this._lastSummonBirth = Math.Max(this._lastSummonBirth + 1, ZNet.instance.GetTime().Ticks);
                     summonNet.GetZDO().Set(SummonBorn, this._lastSummonBirth);
-                    summonNet.GetZDO().Set("oathbound.summonrole", spell.Kind == SpellKind.RangedSummon ? "bow" : "sword");
+                    summonNet.GetZDO().Set("oathbound.summonrole", spell.Kind == SpellKind.Archer ? "bow" : "sword");
                     // Setting the instance cap to zero and pinning the skill factor to 1 keeps
                     // every summon at the strength written into its ZDO instead of a random roll.
                     summonNet.GetZDO().Set(ZDOVars.s_maxInstances, 0);
@@ -150,8 +149,8 @@ namespace Warrior.Mod
                     // The spawn prefab carries several weapons; this narrows it to the single bow
                     // or sword matching the role, and First throws if the prefab has none with
                     // that name.
-                    humanoid.m_randomWeapon = new[] { humanoid.m_randomWeapon.First(w => w.name.Contains(spell.Kind == SpellKind.RangedSummon ? "bow" : "sword")) };
-                    var summonHealth = spell.Kind == SpellKind.RangedSummon ? tune.ArcherHealth : spell.Damage;
+                    humanoid.m_randomWeapon = new[] { humanoid.m_randomWeapon.First(w => w.name.Contains(spell.Kind == SpellKind.Archer ? "bow" : "sword")) };
+                    var summonHealth = spell.Kind == SpellKind.Archer ? tune.ArcherHealth : spell.Damage;
                     unit.GetComponent<Character>().SetMaxHealth(WarlockTree.SummonHealth(this._state, summonHealth));
                     unit.GetComponent<Character>().SetHealth(unit.GetComponent<Character>().GetMaxHealth());
                     unit.GetComponent<Character>().SetTamed(true);
@@ -168,9 +167,9 @@ namespace Warrior.Mod
                 }
                 return;
             }
-            if (spell.Kind == SpellKind.BloodWard || spell.Kind == SpellKind.WardenPact)
+            if (spell.Kind == SpellKind.Ward || spell.Kind == SpellKind.Pact)
             {
-                var pact = spell.Kind == SpellKind.WardenPact;
+                var pact = spell.Kind == SpellKind.Pact;
                 var warded = WarlockTree.Ward(this._state, blood, pact);
                 var pactRange = pact ? tune.PactRange : 6f;
                 var wardId = tune.WardMends ? BloodWard.MendingHash : BloodWard.Hash;
@@ -209,7 +208,7 @@ namespace Warrior.Mod
             }
             var siphon = item.m_shared.m_attack.m_attackProjectile.GetComponent<Projectile>();
             siphon?.m_hitEffects.Create(target.GetCenterPoint(), Quaternion.identity, null, 1f, -1, player.GetZDOID());
-            if (spell.Kind == SpellKind.BloodCurse)
+            if (spell.Kind == SpellKind.Wither)
             {
                 this.CurseEnemy(player, target, tune);
                 if (tune.CurseSpreads)
@@ -302,14 +301,14 @@ namespace Warrior.Mod
             }
             // Recall is refused up front when there is no room near the caster, before the
             // cooldown is spent.
-            if (spell.Kind == SpellKind.ReturnSummons && !BloodSpawnPoint(player, out _))
+            if (spell.Kind == SpellKind.RecallSummons && !BloodSpawnPoint(player, out _))
             {
                 CastNotice("Find clear ground nearby to recall your summons.");
                 return false;
             }
             // The cooldown starts only after the checks pass, so a refused command costs nothing.
-            if (!_spells.Begin(this._state, spell.Id, Time.unscaledTime)) return false;
-            foreach (var summon in summons) SendSummonCommand(player, summon, spell.Kind == SpellKind.DismissSummons ? "dismiss" : "recall");
+            if (!_spells.Begin(this._state, spell.Id, Time.unscaledTime, 0f)) return false;
+            foreach (var summon in summons) SendSummonCommand(player, summon, spell.Kind == SpellKind.Unsummon ? "dismiss" : "recall");
             this._spellSelected = spell.Id;
             Persist();
             return true;
@@ -376,7 +375,7 @@ namespace Warrior.Mod
             if (spell.ClassId != "warlock") return ClassMagic.Offering(spell, player.GetHealth());
             var tune = new WarlockTuning(this._state);
             var foundSpring = tune.BloodstoneWaives && player.GetSEMan().GetStatusEffects().Any(s => s is BloodWard);
-            var foundChalice = tune.PactHalves && spell.Kind == SpellKind.WardenPact && Character.GetAllCharacters().Any(c => c != null && c != player && !c.IsDead() && (c.IsPlayer() || c.IsTamed()) && !BaseAI.IsEnemy(player, c) && Vector3.Distance(player.GetCenterPoint(), c.GetCenterPoint()) <= tune.PactRange && ClearPath(player.GetCenterPoint(), c));
+            var foundChalice = tune.PactHalves && spell.Kind == SpellKind.Pact && Character.GetAllCharacters().Any(c => c != null && c != player && !c.IsDead() && (c.IsPlayer() || c.IsTamed()) && !BaseAI.IsEnemy(player, c) && Vector3.Distance(player.GetCenterPoint(), c.GetCenterPoint()) <= tune.PactRange && ClearPath(player.GetCenterPoint(), c));
             return ClassMagic.Offering(this._state, spell, player.GetHealth(), foundSpring, foundChalice);
         }
 

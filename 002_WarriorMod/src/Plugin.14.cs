@@ -4,7 +4,6 @@ using System.Linq;
 using System.Text;
 using BepInEx;
 using Jotunn.Managers;
-using Jotunn.Entities;
 using Jotunn.Utils;
 using UnityEngine;
 using Warrior.Core;
@@ -144,7 +143,7 @@ namespace Warrior.Mod
                 if (state == null || drain <= 0f) return;
                 // Each cost cut multiplies by 1 − value. For example, a value of 0.3 turns a drain
                 // of 10 into 7.
-                drain *= 1f - DragonTree.Value(state, Bonus.Quickness);
+                drain *= 1f - DragonTree.Value(state, Bonus.Run);
                 // While a chase window is open, run drain is zeroed entirely. This is applied
                 // after Quickness, so it overrides the reduction.
                 if (state.Has("dg_chase_free") && Time.unscaledTime < Instance._dragonChaseUntil) drain = 0f;
@@ -157,7 +156,7 @@ namespace Warrior.Mod
             private static void Postfix(Character ___m_character, ref float staminaUse)
             {
                 var state = ActiveState(___m_character, "dragonsworn");
-                if (state != null && staminaUse > 0f) staminaUse *= 1f - DragonTree.Value(state, Bonus.SneakCost);
+                if (state != null && staminaUse > 0f) staminaUse *= 1f - DragonTree.Value(state, Bonus.Sneak);
             }
         }
 
@@ -168,7 +167,7 @@ namespace Warrior.Mod
             {
                 var state = ActiveState(___m_character, "dragonsworn");
                 if (state == null || staminaUse <= 0f) return;
-                staminaUse *= 1f - DragonTree.Value(state, Bonus.DodgeCost);
+                staminaUse *= 1f - DragonTree.Value(state, Bonus.Dodge);
                 if (state.Has("dg_chase_free") && Time.unscaledTime < Instance._dragonChaseUntil) staminaUse = 0f;
             }
         }
@@ -179,7 +178,7 @@ namespace Warrior.Mod
             private static void Postfix(Character ___m_character, ref float staminaUse)
             {
                 var state = ActiveState(___m_character, "dragonsworn");
-                if (state != null && staminaUse > 0f) staminaUse *= 1f - DragonTree.Value(state, Bonus.JumpCost);
+                if (state != null && staminaUse > 0f) staminaUse *= 1f - DragonTree.Value(state, Bonus.Jump);
             }
         }
 
@@ -190,7 +189,7 @@ namespace Warrior.Mod
             {
                 var state = ActiveState(___m_character, "dragonsworn");
                 var weapon = (___m_character as Humanoid)?.GetCurrentWeapon();
-                if (state != null && weapon != null && IsDragonBow(weapon.m_shared.m_skillType) && staminaUse > 0f) staminaUse *= 1f - DragonTree.Value(state, Bonus.BowCost);
+                if (state != null && weapon != null && IsDragonBow(weapon.m_shared.m_skillType) && staminaUse > 0f) staminaUse *= 1f - DragonTree.Value(state, Bonus.AttackCost);
             }
         }
 
@@ -218,7 +217,7 @@ namespace Warrior.Mod
                 if (state == null) return;
                 // Regen is multiplied by 1 + value. For example, 0.2 makes a 1.0 multiplier 1.2,
                 // and the calm bonus then raises that to 1.5.
-                staminaMultiplier *= 1f + DragonTree.Value(state, Bonus.StaminaRegen);
+                staminaMultiplier *= 1f + DragonTree.Value(state, Bonus.Regen);
                 if (state.Has("dg_over_calm") && Instance.AtCeiling()) staminaMultiplier *= 1.25f;
             }
         }
@@ -229,7 +228,7 @@ namespace Warrior.Mod
             private static void Postfix(Character ___m_character, ref float regenMultiplier)
             {
                 var state = ActiveState(___m_character, "dragonsworn");
-                if (state != null) regenMultiplier *= 1f + DragonTree.Value(state, Bonus.HealthRegen);
+                if (state != null) regenMultiplier *= 1f + DragonTree.Value(state, Bonus.Health);
             }
         }
 
@@ -239,7 +238,7 @@ namespace Warrior.Mod
             private static void Prefix(Character __instance, ref float damage)
             {
                 var state = ActiveState(__instance, "dragonsworn");
-                if (state != null && damage > 0f) damage *= 1f - DragonTree.Value(state, Bonus.StaggerResist);
+                if (state != null && damage > 0f) damage *= 1f - DragonTree.Value(state, Bonus.Stagger);
             }
         }
 
@@ -262,7 +261,7 @@ namespace Warrior.Mod
                 if (hit == null || hit.m_damage.m_frost <= 0f) return;
                 var state = ActiveState(__instance, "dragonsworn");
                 if (state == null) return;
-                float bonus = DragonTree.Value(state, Bonus.FrostBonus);
+                float bonus = DragonTree.Value(state, Bonus.Frost);
                 // Frost damage is scaled by 1 − bonus and clamped to [0, 1], so a bonus above 1
                 // removes frost but never heals.
                 if (bonus > 0f) hit.m_damage.m_frost *= Mathf.Clamp01(1f - bonus);
@@ -520,7 +519,7 @@ namespace Warrior.Mod
             {
                 var state = ActiveState(___m_character, "hunter");
                 if (state == null || drain <= 0f) return;
-                drain *= 1f - HunterTree.Value(state, Bonus.Quickness);
+                drain *= 1f - HunterTree.Value(state, Bonus.Run);
                 // With a hound within 15 units, drain is cut by a further 25%. This stacks
                 // multiplicatively, so 0.8 × 0.75 gives 0.6.
                 if (state.Has("h_end_pack") && Instance.HoundNear(15f)) drain *= 0.75f;
@@ -537,7 +536,7 @@ namespace Warrior.Mod
             {
                 var state = ActiveState(___m_character, "hunter");
                 if (state == null || staminaUse <= 0f) return;
-                staminaUse *= 1f - HunterTree.Value(state, Bonus.SneakCost);
+                staminaUse *= 1f - HunterTree.Value(state, Bonus.Sneak);
                 if (state.Has("h_end_pack") && Instance.HoundNear(15f)) staminaUse *= 0.75f;
             }
         }
@@ -549,7 +548,7 @@ namespace Warrior.Mod
             {
                 var state = ActiveState(___m_character, "hunter");
                 if (state == null || staminaUse <= 0f) return;
-                staminaUse *= 1f - HunterTree.Value(state, Bonus.DodgeCost);
+                staminaUse *= 1f - HunterTree.Value(state, Bonus.Dodge);
                 if (state.Has("h_chase_give") && Time.unscaledTime < Instance._hunterChaseUntil) staminaUse = 0f;
             }
         }
@@ -560,7 +559,7 @@ namespace Warrior.Mod
             private static void Postfix(Character ___m_character, ref float staminaUse)
             {
                 var state = ActiveState(___m_character, "hunter");
-                if (state != null && staminaUse > 0f) staminaUse *= 1f - HunterTree.Value(state, Bonus.JumpCost);
+                if (state != null && staminaUse > 0f) staminaUse *= 1f - HunterTree.Value(state, Bonus.Jump);
             }
         }
 
@@ -570,7 +569,7 @@ namespace Warrior.Mod
             private static void Postfix(Character ___m_character, ref float staminaUse)
             {
                 var state = ActiveState(___m_character, "hunter");
-                if (state != null && staminaUse > 0f) staminaUse *= 1f - HunterTree.Value(state, Bonus.SwimCost);
+                if (state != null && staminaUse > 0f) staminaUse *= 1f - HunterTree.Value(state, Bonus.Swim);
             }
         }
 
@@ -581,7 +580,7 @@ namespace Warrior.Mod
             {
                 var state = ActiveState(___m_character, "hunter");
                 var weapon = (___m_character as Humanoid)?.GetCurrentWeapon();
-                if (state != null && weapon != null && IsHunterBow(weapon.m_shared.m_skillType) && staminaUse > 0f) staminaUse *= 1f - HunterTree.Value(state, Bonus.BowCost);
+                if (state != null && weapon != null && IsHunterBow(weapon.m_shared.m_skillType) && staminaUse > 0f) staminaUse *= 1f - HunterTree.Value(state, Bonus.AttackCost);
             }
         }
 
@@ -593,7 +592,7 @@ namespace Warrior.Mod
                 // The hound is excluded, so its attacks are not boosted as bow shots.
                 var state = IsHunterPet(___m_character) ? null : ActiveState(___m_character, "hunter");
                 if (state == null || !IsHunterBow(skill) || hitData.GetTotalDamage() <= 0f) return;
-                hitData.m_damage.Modify(1f + HunterTree.Value(state, Bonus.BowDamage));
+                hitData.m_damage.Modify(1f + HunterTree.Value(state, Bonus.Damage));
             }
         }
 
@@ -604,7 +603,7 @@ namespace Warrior.Mod
             {
                 var state = ActiveState(___m_character, "hunter");
                 if (state == null) return;
-                staminaMultiplier *= 1f + HunterTree.Value(state, Bonus.StaminaRegen);
+                staminaMultiplier *= 1f + HunterTree.Value(state, Bonus.Regen);
                 if (state.Has("h_share_wind") && Time.unscaledTime < Instance._hunterBiteUntil) staminaMultiplier *= 1.25f;
             }
         }

@@ -137,7 +137,7 @@ public sealed partial class Plugin : BaseUnityPlugin
             // Only positive melee stamina costs are reduced, so zero or negative costs stay as
             // they are.
             if (p != null && weapon != null && IsMelee(weapon.m_shared.m_skillType) && staminaUse > 0)
-                staminaUse *= 1 - MageTree.Value(p, Bonus.MonkCost);
+                staminaUse *= 1 - MageTree.Value(p, Bonus.AttackCost);
         }
     }
     [HarmonyPatch(typeof(SEMan), nameof(SEMan.ModifyRunStaminaDrain))]
@@ -145,7 +145,7 @@ public sealed partial class Plugin : BaseUnityPlugin
     {
         private static void Postfix(Character ___m_character, ref float drain)
         {
-            var p = ActiveState(___m_character, "mage"); if (p != null && drain > 0) drain *= 1 - MageTree.Value(p, Bonus.ClassRunCost);
+            var p = ActiveState(___m_character, "mage"); if (p != null && drain > 0) drain *= 1 - MageTree.Value(p, Bonus.Run);
         }
     }
     [HarmonyPatch(typeof(SEMan), nameof(SEMan.ModifyJumpStaminaUsage))]
@@ -153,7 +153,7 @@ public sealed partial class Plugin : BaseUnityPlugin
     {
         private static void Postfix(Character ___m_character, ref float staminaUse)
         {
-            var p = ActiveState(___m_character, "mage"); if (p != null && staminaUse > 0) staminaUse *= 1 - MageTree.Value(p, Bonus.ClassJumpCost);
+            var p = ActiveState(___m_character, "mage"); if (p != null && staminaUse > 0) staminaUse *= 1 - MageTree.Value(p, Bonus.Jump);
         }
     }
     [HarmonyPatch(typeof(SEMan), nameof(SEMan.ModifyStaminaRegen))]
@@ -161,7 +161,7 @@ public sealed partial class Plugin : BaseUnityPlugin
     {
         private static void Postfix(Character ___m_character, ref float staminaMultiplier)
         {
-            var p = ActiveState(___m_character, "mage"); if (p != null) staminaMultiplier *= 1 + MageTree.Value(p, Bonus.ClassStaminaRegen);
+            var p = ActiveState(___m_character, "mage"); if (p != null) staminaMultiplier *= 1 + MageTree.Value(p, Bonus.Regen);
         }
     }
     [HarmonyPatch(typeof(Character), nameof(Character.AddStaggerDamage))]
@@ -169,7 +169,7 @@ public sealed partial class Plugin : BaseUnityPlugin
     {
         private static void Prefix(Character __instance, ref float damage)
         {
-            var p = ActiveState(__instance, "mage"); if (p != null && damage > 0) damage *= 1 - MageTree.Value(p, Bonus.ClassResist);
+            var p = ActiveState(__instance, "mage"); if (p != null && damage > 0) damage *= 1 - MageTree.Value(p, Bonus.Stagger);
         }
     }
 
@@ -179,7 +179,7 @@ public sealed partial class Plugin : BaseUnityPlugin
         private static void Postfix(Character ___m_character, ref float regenMultiplier)
         {
             var p = ActiveState(___m_character, "hunter");
-            if (p != null) regenMultiplier *= 1 + HunterTree.Value(p, Bonus.ClassHealthRegen);
+            if (p != null) regenMultiplier *= 1 + HunterTree.Value(p, Bonus.Health);
         }
     }
 
@@ -190,7 +190,7 @@ public sealed partial class Plugin : BaseUnityPlugin
         {
             var p = ActiveState(__instance, "hunter");
             if (p != null && damage > 0)
-                damage *= 1 - HunterTree.Value(p, Bonus.ClassResist);
+                damage *= 1 - HunterTree.Value(p, Bonus.Stagger);
         }
     }
     [HarmonyPatch(typeof(Humanoid), "EquipItem")]
@@ -230,19 +230,19 @@ public sealed partial class Plugin : BaseUnityPlugin
             if (p == null || hitData.m_ranged || !IsMelee(skill) || hitData.GetTotalDamage() <= 0) return;
             if (p.ClassId == "rogue" || p.ClassId == "berserker" || p.ClassId == "highlander" || p.ClassId == "breaker")
             {
-                hitData.ApplyModifier(1 + MartialTrees.Value(p, Bonus.RogueDamage));
+                hitData.ApplyModifier(1 + MartialTrees.Value(p, Bonus.Damage));
                 // Only the heavy classes get extra stagger from melee weapons. Rogue gets the
                 // damage bonus alone.
                 if (p.ClassId == "berserker" || p.ClassId == "highlander" || p.ClassId == "breaker")
-                    hitData.m_staggerMultiplier *= 1 + MartialTrees.Value(p, Bonus.BerserkerHeavy);
+                    hitData.m_staggerMultiplier *= 1 + MartialTrees.Value(p, Bonus.FistStagger);
             }
             // Fist attacks gain flat blunt damage before the fist multiplier, so the multiplier
             // scales the added blunt too.
             if (skill == Skills.SkillType.Unarmed && Fists(___m_character))
             {
-                hitData.m_damage.m_blunt += MartialTrees.Value(p, Bonus.MonkUnarmed);
+                hitData.m_damage.m_blunt += MartialTrees.Value(p, Bonus.Fist);
                 hitData.ApplyModifier(MartialCombat.MonkFistPower(p));
-                hitData.m_staggerMultiplier *= 1 + MartialTrees.Value(p, Bonus.BerserkerHeavy);
+                hitData.m_staggerMultiplier *= 1 + MartialTrees.Value(p, Bonus.FistStagger);
             }
         }
     }
@@ -361,7 +361,7 @@ public sealed partial class Plugin : BaseUnityPlugin
         private static void Postfix(Character ___m_character, ref float stealth)
         {
             var p = ActiveState(___m_character, "rogue");
-            if (p != null) stealth *= (1 - MartialTrees.Value(p, Bonus.RogueStealth)) * Instance._martial.StealthFactor(p, Time.unscaledTime);
+            if (p != null) stealth *= (1 - MartialTrees.Value(p, Bonus.Stealth)) * Instance._martial.StealthFactor(p, Time.unscaledTime);
         }
     }
 
@@ -371,21 +371,21 @@ public sealed partial class Plugin : BaseUnityPlugin
         private static void Postfix(Character ___m_character, ref float noise)
         {
             var p = ActiveState(___m_character, "rogue");
-            if (p != null) noise *= (1 - MartialTrees.Value(p, Bonus.RogueNoise)) * Instance._martial.NoiseFactor(p, Time.unscaledTime);
+            if (p != null) noise *= (1 - MartialTrees.Value(p, Bonus.Noise)) * Instance._martial.NoiseFactor(p, Time.unscaledTime);
         }
     }
     [HarmonyPatch(typeof(SEMan), nameof(SEMan.ModifySneakStaminaUsage))]
     private static class MartialSneakPatch
     {
         private static void Postfix(Character ___m_character, ref float staminaUse)
-        { staminaUse *= 1 - MartialBonus(___m_character, Bonus.RogueSneakCost); }
+        { staminaUse *= 1 - MartialBonus(___m_character, Bonus.Sneak); }
     }
     [HarmonyPatch(typeof(SEMan), nameof(SEMan.ModifyDodgeStaminaUsage))]
     private static class MartialDodgePatch
     {
         private static void Postfix(Character ___m_character, ref float staminaUse)
         {
-            staminaUse *= 1 - MartialBonus(___m_character, Bonus.RogueDodgeCost);
+            staminaUse *= 1 - MartialBonus(___m_character, Bonus.Dodge);
             var p = ActiveState(___m_character, "rogue");
             // With this skill, dodging costs nothing while health is under 30%, overriding the
             // reduction above.
@@ -400,7 +400,7 @@ public sealed partial class Plugin : BaseUnityPlugin
         {
             // Only movement penalties (negative values) are changed. Bonuses are left alone.
             if (__result >= 0) return;
-            float f = MartialBonus(__instance, Bonus.EquipNoPenalty);
+            float f = MartialBonus(__instance, Bonus.Burden);
             if (f <= 0) return;
             // The factor is clamped to 1, so at full strength the penalty becomes 0 and never
             // turns into a bonus.
@@ -411,22 +411,22 @@ public sealed partial class Plugin : BaseUnityPlugin
     [HarmonyPatch(typeof(SEMan), nameof(SEMan.ModifyRunStaminaDrain))]
     private static class MartialRunPatch
     {
-        private static void Postfix(Character ___m_character, ref float drain) { drain *= 1 - MartialBonus(___m_character, Bonus.ClassRunCost); }
+        private static void Postfix(Character ___m_character, ref float drain) { drain *= 1 - MartialBonus(___m_character, Bonus.Run); }
     }
     [HarmonyPatch(typeof(SEMan), nameof(SEMan.ModifyJumpStaminaUsage))]
     private static class MartialJumpPatch
     {
-        private static void Postfix(Character ___m_character, ref float staminaUse) { staminaUse *= 1 - MartialBonus(___m_character, Bonus.ClassJumpCost); }
+        private static void Postfix(Character ___m_character, ref float staminaUse) { staminaUse *= 1 - MartialBonus(___m_character, Bonus.Jump); }
     }
     [HarmonyPatch(typeof(SEMan), nameof(SEMan.ModifyStaminaRegen))]
     private static class MartialRegenPatch
     {
-        private static void Postfix(Character ___m_character, ref float staminaMultiplier) { staminaMultiplier *= 1 + MartialBonus(___m_character, Bonus.ClassStaminaRegen); }
+        private static void Postfix(Character ___m_character, ref float staminaMultiplier) { staminaMultiplier *= 1 + MartialBonus(___m_character, Bonus.Regen); }
     }
     [HarmonyPatch(typeof(SEMan), nameof(SEMan.ModifyHealthRegen))]
     private static class MartialHealthPatch
     {
-        private static void Postfix(Character ___m_character, ref float regenMultiplier) { regenMultiplier *= 1 + MartialBonus(___m_character, Bonus.ClassHealthRegen); }
+        private static void Postfix(Character ___m_character, ref float regenMultiplier) { regenMultiplier *= 1 + MartialBonus(___m_character, Bonus.Health); }
     }
     [HarmonyPatch(typeof(Player), nameof(Player.GetBodyArmor))]
     private static class MartialArmourPatch
@@ -436,7 +436,7 @@ public sealed partial class Plugin : BaseUnityPlugin
             var p = MartialState(__instance);
             // The class armour bonus is added for every character. The scar and resolve armour
             // apply only with martial state.
-            __result += MartialBonus(__instance, Bonus.ClassArmor);
+            __result += MartialBonus(__instance, Bonus.Armour);
             if (p == null) return;
             var m = Instance; double now = Time.unscaledTime;
             __result += MartialCombat.ScarArmour(p, __instance.GetHealthPercentage());
@@ -449,7 +449,7 @@ public sealed partial class Plugin : BaseUnityPlugin
         private static void Prefix(Character __instance, ref float damage)
         {
             // The percentage cut comes first, and the checks below can then override it to zero.
-            damage *= 1 - MartialBonus(__instance, Bonus.ClassResist);
+            damage *= 1 - MartialBonus(__instance, Bonus.Stagger);
             if (ActiveState(__instance, "monk") is { } mk && Instance._martial.Unmovable(mk, Time.unscaledTime))
                 damage = 0;
             var p = MartialState(__instance);
@@ -472,7 +472,7 @@ public sealed partial class Plugin : BaseUnityPlugin
         {
             // Only fists, paired axes, greatswords and two-handed axes get these reductions.
             if (!Fists(___m_character) && !WieldsPairedAxes(___m_character) && !WieldsGreatsword(___m_character) && !WieldsTwoHandedAxe(___m_character)) return;
-            staminaUse *= 1 - MartialBonus(___m_character, Bonus.MonkCost);
+            staminaUse *= 1 - MartialBonus(___m_character, Bonus.AttackCost);
             var p = MartialState(___m_character);
             if (p == null) return;
             var m = Instance; double now = Time.unscaledTime;
@@ -488,7 +488,7 @@ public sealed partial class Plugin : BaseUnityPlugin
     private static class MonkBlockCostPatch
     {
         private static void Postfix(Character ___m_character, ref float staminaUse)
-        { if (Fists(___m_character)) staminaUse *= 1 - MartialBonus(___m_character, Bonus.MonkBlockCost); }
+        { if (Fists(___m_character)) staminaUse *= 1 - MartialBonus(___m_character, Bonus.Block); }
     }
     [HarmonyPatch(typeof(SEMan), nameof(SEMan.ModifyFallDamage))]
     private static class RogueFallPatch

@@ -57,7 +57,7 @@ public sealed partial class Plugin : BaseUnityPlugin
                 if (curtain.SurviveBreaks)
                 {
                     plugin._martial.BeginShroud(Time.unscaledTime, 4d);
-                    plugin.BreakContact(__instance);
+                    plugin.BreakContact(__instance, 20f);
                     plugin.Notify("Smoke and mirrors.");
                 }
             }
@@ -460,7 +460,7 @@ public sealed partial class Plugin : BaseUnityPlugin
             Progression state = ActiveState(__instance, "ranger");
             if (state != null)
             {
-                __result += RangerTree.Value(state, Bonus.BodyArmor);
+                __result += RangerTree.Value(state, Bonus.Armour);
             }
         }
     }
@@ -473,7 +473,7 @@ public sealed partial class Plugin : BaseUnityPlugin
             Progression state = ActiveState(___m_character, "ranger");
             if (state != null)
             {
-                regenMultiplier *= 1f + RangerTree.Value(state, Bonus.RangerHealthRegen);
+                regenMultiplier *= 1f + RangerTree.Value(state, Bonus.Health);
             }
         }
     }
@@ -497,7 +497,7 @@ public sealed partial class Plugin : BaseUnityPlugin
                 return;
             }
             __instance.Heal(heal, false);
-            plugin.BreakContact(__instance);
+            plugin.BreakContact(__instance, 20f);
             plugin.Notify("Break away.");
         }
     }
@@ -528,7 +528,7 @@ public sealed partial class Plugin : BaseUnityPlugin
             {
                 // Tree values here are fractions removed, so 0.25 cuts the drain to 75%; a value
                 // of 1 or more would make it zero or negative.
-                drain *= 1f - RangerTree.Value(state, Bonus.RunDrain);
+                drain *= 1f - RangerTree.Value(state, Bonus.Run);
             }
         }
     }
@@ -541,7 +541,7 @@ public sealed partial class Plugin : BaseUnityPlugin
             Progression state = ActiveState(___m_character, "ranger");
             if (state != null && staminaUse > 0f)
             {
-                staminaUse *= 1f - RangerTree.Value(state, Bonus.RangerSneak);
+                staminaUse *= 1f - RangerTree.Value(state, Bonus.Sneak);
             }
         }
     }
@@ -554,7 +554,7 @@ public sealed partial class Plugin : BaseUnityPlugin
             Progression state = ActiveState(___m_character, "ranger");
             if (state != null && staminaUse > 0f)
             {
-                staminaUse *= 1f - RangerTree.Value(state, Bonus.RangerSwim);
+                staminaUse *= 1f - RangerTree.Value(state, Bonus.Swim);
             }
         }
     }
@@ -567,7 +567,7 @@ public sealed partial class Plugin : BaseUnityPlugin
             Progression state = ActiveState(___m_character, "ranger");
             if (state != null && staminaUse > 0f)
             {
-                staminaUse *= 1f - RangerTree.Value(state, Bonus.JumpCost);
+                staminaUse *= 1f - RangerTree.Value(state, Bonus.Jump);
             }
         }
     }
@@ -580,7 +580,7 @@ public sealed partial class Plugin : BaseUnityPlugin
             Progression state = ActiveState(___m_character, "ranger");
             if (state != null && staminaUse > 0f)
             {
-                staminaUse *= 1f - RangerTree.Value(state, Bonus.DodgeCost);
+                staminaUse *= 1f - RangerTree.Value(state, Bonus.Dodge);
             }
         }
     }
@@ -593,7 +593,7 @@ public sealed partial class Plugin : BaseUnityPlugin
             Progression state = ActiveState(___m_character, "ranger");
             if (state != null)
             {
-                staminaMultiplier *= 1f + RangerTree.Value(state, Bonus.StaminaRegen);
+                staminaMultiplier *= 1f + RangerTree.Value(state, Bonus.Regen);
             }
         }
     }

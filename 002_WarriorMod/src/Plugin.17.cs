@@ -152,14 +152,14 @@ public sealed partial class Plugin : BaseUnityPlugin
                 // The rebuke burst is a share of the blocked damage capped at RebukeCap; e.g. 30
                 // blocked at fraction 0.5 with cap 10 gives 10.
                 var burst = Mathf.Min(tuning.RebukeCap, incomingDamage * tuning.RebukeFraction);
-                plugin.DealBonusHit(player, attacker, burst);
+                plugin.DealBonusHit(player, attacker, burst, false);
                 // The shatter splash goes to the single closest other enemy within 3 m of the
                 // attacker that has a clear path, at half the burst.
                 if (state.Has("s_reb_shatter")
                     && Character.GetAllCharacters().Where(c => c != attacker && c.GetHealth() > 0f && EnemyHit(player, c)
                         && Vector3.Distance(c.GetCenterPoint(), attacker.GetCenterPoint()) <= 3f && ClearPath(attacker.GetCenterPoint(), c))
                         .OrderBy(c => (c.transform.position - attacker.transform.position).sqrMagnitude).FirstOrDefault() is { } splash)
-                    plugin.DealBonusHit(player, splash, burst * 0.5f);
+                    plugin.DealBonusHit(player, splash, burst * 0.5f, false);
                 // The deflect stamina and arming happen only when no deflect is active, so a
                 // second rebuke cannot stack it.
                 if (!plugin._vikings.Deflecting(state, now))
@@ -200,8 +200,8 @@ public sealed partial class Plugin : BaseUnityPlugin
         {
             if (IsMelee(skill) && skill != Skills.SkillType.Unarmed && !hitData.m_ranged && hitData.GetTotalDamage() > 0f)
             {
-                hitData.ApplyModifier(1f + VikingBonus(___m_character, Bonus.SkirmishDamage));
-                hitData.m_staggerMultiplier *= 1f + VikingBonus(___m_character, Bonus.ConcentratedForce);
+                hitData.ApplyModifier(1f + VikingBonus(___m_character, Bonus.Damage));
+                hitData.m_staggerMultiplier *= 1f + VikingBonus(___m_character, Bonus.FistStagger);
             }
         }
     }
@@ -300,7 +300,7 @@ public sealed partial class Plugin : BaseUnityPlugin
                         && Vector3.Distance(c.GetCenterPoint(), __instance.GetCenterPoint()) <= effect.CleaveReach
                         && ClearPath(__instance.GetCenterPoint(), c))
                     .OrderBy(c => (c.transform.position - __instance.transform.position).sqrMagnitude)
-                    .Take(effect.CleaveTargets).ToArray()) plugin.DealBonusHit(player, splash, Mathf.Min(effect.CleaveCap, hit.GetTotalDamage() * 0.3f));
+                    .Take(effect.CleaveTargets).ToArray()) plugin.DealBonusHit(player, splash, Mathf.Min(effect.CleaveCap, hit.GetTotalDamage() * 0.3f), false);
             }
         }
     }
@@ -328,7 +328,7 @@ public sealed partial class Plugin : BaseUnityPlugin
         private static void Postfix(Character ___m_character, ref float staminaUse)
         {
             if (!HasMeleeWeapon(___m_character)) return;
-            staminaUse *= 1f - VikingBonus(___m_character, Bonus.SkirmishCost);
+            staminaUse *= 1f - VikingBonus(___m_character, Bonus.AttackCost);
             // The scaled melee cost is cached so the strike patch can refund part of it.
             if (Instance != null && ___m_character is Player) Instance._lastAttackCost = staminaUse;
         }
@@ -339,7 +339,7 @@ public sealed partial class Plugin : BaseUnityPlugin
     {
         private static void Postfix(Character ___m_character, ref float staminaUse)
         {
-            staminaUse *= 1f - VikingBonus(___m_character, Bonus.BlockCost);
+            staminaUse *= 1f - VikingBonus(___m_character, Bonus.Block);
             var state = VikingState(___m_character);
             // While tireless is active, blocking costs no stamina at all, whatever the block-cost
             // bonus.
@@ -351,7 +351,7 @@ public sealed partial class Plugin : BaseUnityPlugin
     private static class VikingDodgePatch
     {
         private static void Postfix(Character ___m_character, ref float staminaUse)
-            => staminaUse *= 1f - VikingBonus(___m_character, Bonus.DodgeCost);
+            => staminaUse *= 1f - VikingBonus(___m_character, Bonus.Dodge);
     }
 
     [HarmonyPatch(typeof(SEMan), nameof(SEMan.ModifyRunStaminaDrain))]
@@ -359,7 +359,7 @@ public sealed partial class Plugin : BaseUnityPlugin
     {
         private static void Postfix(Character ___m_character, ref float drain)
         {
-            drain *= 1f - VikingBonus(___m_character, Bonus.RunCost);
+            drain *= 1f - VikingBonus(___m_character, Bonus.Run);
             var state = VikingState(___m_character);
             if (state != null && state.Has("u_flank_turn") && ___m_character.IsBlocking()) drain *= 0.95f;
         }
@@ -369,28 +369,28 @@ public sealed partial class Plugin : BaseUnityPlugin
     private static class VikingJumpPatch
     {
         private static void Postfix(Character ___m_character, ref float staminaUse)
-            => staminaUse *= 1f - VikingBonus(___m_character, Bonus.JumpCost);
+            => staminaUse *= 1f - VikingBonus(___m_character, Bonus.Jump);
     }
 
     [HarmonyPatch(typeof(SEMan), nameof(SEMan.ModifyStaminaRegen))]
     private static class VikingRegenPatch
     {
         private static void Postfix(Character ___m_character, ref float staminaMultiplier)
-            => staminaMultiplier *= 1f + VikingBonus(___m_character, Bonus.StaminaRegen);
+            => staminaMultiplier *= 1f + VikingBonus(___m_character, Bonus.Regen);
     }
 
     [HarmonyPatch(typeof(SEMan), nameof(SEMan.ModifyHealthRegen))]
     private static class VikingHealthPatch
     {
         private static void Postfix(Character ___m_character, ref float regenMultiplier)
-            => regenMultiplier *= 1f + VikingBonus(___m_character, Bonus.HealthRegen);
+            => regenMultiplier *= 1f + VikingBonus(___m_character, Bonus.Health);
     }
 
     [HarmonyPatch(typeof(Player), nameof(Player.GetBodyArmor))]
     private static class VikingArmourPatch
     {
         private static void Postfix(Player __instance, ref float __result)
-            => __result += VikingBonus(__instance, Bonus.GuardArmor);
+            => __result += VikingBonus(__instance, Bonus.Armour);
     }
 
     [HarmonyPatch(typeof(Character), "AddStaggerDamage")]
@@ -405,7 +405,7 @@ public sealed partial class Plugin : BaseUnityPlugin
             // Standing, deflecting or guarding cancels all stagger damage; otherwise brace
             // resistance scales it and being composed takes off another 20 %.
             damage *= plugin._vikings.Stands(state, now) || plugin._vikings.Deflecting(state, now) || plugin._vikings.Guarding(state, now) ? 0f
-                : (1f - VikingTrees.Value(state, Bonus.BraceResistance)) * (plugin._vikings.Composed(state, now) ? 0.8f : 1f);
+                : (1f - VikingTrees.Value(state, Bonus.Stagger)) * (plugin._vikings.Composed(state, now) ? 0.8f : 1f);
         }
     }
 

@@ -5,12 +5,9 @@ using System.Runtime.InteropServices;
 using BepInEx;
 using HarmonyLib;
 using Jotunn.Configs;
-using Jotunn.Entities;
-using Jotunn.Extensions;
 using Jotunn.Managers;
 using Jotunn.Utils;
 using TMPro;
-using Splatform;
 using UnityEngine;
 using UnityEngine.UI;
 using Warrior.Core;
@@ -125,7 +122,7 @@ public sealed partial class Plugin : BaseUnityPlugin
             Progression state = ActiveState(___m_character, "warlock");
             ItemDrop.ItemData weapon = (___m_character as Humanoid)?.GetCurrentWeapon();
             if (state != null && weapon != null && IsMelee(weapon.m_shared.m_skillType) && staminaUse > 0f)
-                staminaUse *= 1f - WarlockTree.Value(state, Bonus.MeleeStamina);
+                staminaUse *= 1f - WarlockTree.Value(state, Bonus.AttackCost);
         }
     }
 
@@ -140,7 +137,7 @@ public sealed partial class Plugin : BaseUnityPlugin
         {
             Progression state = ActiveState(___m_character, "warlock");
             if (state != null && drain > 0f)
-                drain *= 1f - WarlockTree.Value(state, Bonus.RunStamina);
+                drain *= 1f - WarlockTree.Value(state, Bonus.Run);
         }
     }
 
@@ -151,7 +148,7 @@ public sealed partial class Plugin : BaseUnityPlugin
         {
             Progression state = ActiveState(___m_character, "warlock");
             if (state != null && staminaUse > 0f)
-                staminaUse *= 1f - WarlockTree.Value(state, Bonus.SneakStamina);
+                staminaUse *= 1f - WarlockTree.Value(state, Bonus.Sneak);
         }
     }
 
@@ -166,7 +163,7 @@ public sealed partial class Plugin : BaseUnityPlugin
         {
             Progression state = ActiveState(___m_character, "warlock");
             if (state == null) return;
-            regenMultiplier *= 1f + WarlockTree.Value(state, Bonus.HealthRegen);
+            regenMultiplier *= 1f + WarlockTree.Value(state, Bonus.Health);
             if (state.Has("w_arc_heart") && Instance.BloodSummons((Player)___m_character) > 0)
                 regenMultiplier *= 1.15f;
         }

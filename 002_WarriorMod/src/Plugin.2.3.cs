@@ -12,9 +12,6 @@ using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using Jotunn;
 using Jotunn.Configs;
-using Jotunn.Entities;
-using Jotunn.Extensions;
-using Jotunn.GUI;
 using Jotunn.Managers;
 using Jotunn.Utils;
 using Warrior.Core;
@@ -310,7 +307,7 @@ namespace Warrior.Mod
             GameObject gesture = null;
             ItemDrop.ItemData weapon;
             // These three abilities act through the held weapon, so no probe item prefab is set.
-            if (spell.Kind == SpellKind.Whirlwind || spell.Kind == SpellKind.Behead || spell.Kind == SpellKind.Sunder)
+            if (spell.Kind == SpellKind.Whirl || spell.Kind == SpellKind.Behead || spell.Kind == SpellKind.Sunder)
             {
                 weapon = player.GetCurrentWeapon();  // no separate item: the held weapon acts
             }
@@ -342,11 +339,11 @@ namespace Warrior.Mod
                     // Every mage gesture reuses the fireball staff's attack animation.
                     attack = ObjectDB.instance.GetItemPrefab("StaffFireball")?.GetComponent<ItemDrop>()?.m_itemData.m_shared.m_attack;
                 }
-                else if (spell.Kind == SpellKind.Barrage)
+                else if (spell.Kind == SpellKind.Pierce)
                 {
                     attack = ObjectDB.instance.GetItemPrefab("BowHuntsman")?.GetComponent<ItemDrop>()?.m_itemData.m_shared.m_attack;
                 }
-                else if (spell.Kind == SpellKind.Whirlwind)
+                else if (spell.Kind == SpellKind.Whirl)
                 {
                     // The secondary where it has an animation; otherwise the primary.
                     attack = weapon.m_shared.m_secondaryAttack is { m_attackAnimation: { Length: > 0 } }
@@ -466,8 +463,8 @@ namespace Warrior.Mod
                 {
                     if (spell.ClassId == "warlock") { ReleaseBlood(player, spell, item); }
                     else if (spell.ClassId == "valkyrie") { ReleaseSpear(player, spell, item); }
-                    else if (spell.Kind == SpellKind.Barrage) { ReleasePierce(player, spell, item); }
-                    else if (spell.Kind == SpellKind.Whirlwind) { ReleaseWhirlwind(player, spell, item); }
+                    else if (spell.Kind == SpellKind.Pierce) { ReleasePierce(player, spell, item); }
+                    else if (spell.Kind == SpellKind.Whirl) { ReleaseWhirlwind(player, spell, item); }
                     else if (spell.Kind == SpellKind.Behead) { ReleaseBehead(player, spell, item); }
                     else if (spell.Kind == SpellKind.Sunder) { ReleaseSunder(player, spell, item); }
                     else { ReleaseMage(player, spell, item); }
@@ -546,9 +543,9 @@ namespace Warrior.Mod
             switch (spell.Kind)
             {
                 case SpellKind.Warcry: ReleaseWarcry(player, spell); break;
-                case SpellKind.StandFast: ReleaseStandFast(player, spell); break;
+                case SpellKind.Guard: ReleaseStandFast(player, spell); break;
                 case SpellKind.Vanish: ReleaseVanish(player, spell); break;
-                case SpellKind.Execute: _martial.BeginFocus(Time.unscaledTime, ClassMagic.Duration(_state, spell)); break;
+                case SpellKind.Focus: _martial.BeginFocus(Time.unscaledTime, ClassMagic.Duration(_state, spell)); break;
                 default:
                     Logger.LogError("Gestureless ability " + spell.Name + " has no instant release: it would cost the player its stamina and do nothing.");
                     break;

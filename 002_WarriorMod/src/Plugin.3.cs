@@ -6,8 +6,6 @@ using System.Reflection.Emit;
 using BepInEx;
 using HarmonyLib;
 using Jotunn.Configs;
-using Jotunn.Entities;
-using Jotunn.Extensions;
 using Jotunn.Managers;
 using Jotunn.Utils;
 using TMPro;

@@ -8,7 +8,6 @@ using Jotunn.Configs;
 using Jotunn.Utils;
 using UnityEngine;
 using HarmonyLib;
-using Splatform;
 using Warrior.Core;
 
 namespace Warrior.Mod

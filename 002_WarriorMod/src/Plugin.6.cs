@@ -1,9 +1,7 @@
 using System;
 using System.Globalization;
 using BepInEx.Logging;
-using LocalizationManager;
 using UnityEngine;
-using UnityEngine.SceneManagement;
 
 namespace Warrior.Mod;
 

@@ -7,23 +7,15 @@ using System.Reflection.Emit;
 using BepInEx;
 using BepInEx.Configuration;
 using HarmonyLib;
-using Jotunn.Entities;
 using Jotunn.Managers;
 using Jotunn.Utils;
 using UnityEngine;
 using UnityEngine.EventSystems;
-using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Warrior.Core;
 using TMPro;
 
 namespace Warrior.Mod;
-
-internal enum ClassAccessMode
-{
-    Oathstone,
-    MenuButton
-}
 
 public sealed partial class Plugin : BaseUnityPlugin
 {

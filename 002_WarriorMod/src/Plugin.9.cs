@@ -8,8 +8,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using Jotunn;
 using Jotunn.Configs;
-using Jotunn.Entities;
-using Jotunn.Extensions;
 using Jotunn.Managers;
 using Jotunn.Utils;
 using Warrior.Core;

@@ -622,7 +622,7 @@ namespace Warrior.Mod
                     // defaults.
                     BroadcastVfx(VfxKind.Warcry, feet, forward, default, "", 0);
                     break;
-                case SpellKind.StandFast:
+                case SpellKind.Guard:
                     // The spell's duration is sent along so that remote glows last as long as the
                     // effect does.
                     BroadcastVfx(VfxKind.StandFast, center, forward, default, "", ClassMagic.Duration(_state, spell));

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using System.Linq;
-using Splatform;
 using UnityEngine;
 using UnityEngine.UI;
 using static Warrior.Core.SiegeRules;

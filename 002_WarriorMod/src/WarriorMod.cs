@@ -5,8 +5,6 @@ using System.Linq;
 using System.Reflection.Emit;
 using HarmonyLib;
 using Jotunn.Configs;
-using Jotunn.Entities;
-using Jotunn.Extensions;
 using Jotunn.Managers;
 using Jotunn.Utils;
 using BepInEx;
