@@ -673,4 +673,59 @@ public sealed partial class Plugin
         _spellHint.text += barrier;
     }
 
+    /// <summary>
+    /// The Dragonsworn hint: the stoop and call lines as the hunter's, with the whelp's health
+    /// and banked height as two thin bars under them.
+    /// </summary>
+    private void UpdateDragonHint()
+    {
+        if (_hunterHealth != null) _hunterHealth.gameObject.SetActive(false);
+        DragonTuning tune = new DragonTuning(_state);
+        Character whelp = CurrentDragonPet();
+        bool warm = _state.Has("dg_warm");
+        _spellHint.gameObject.SetActive(true);
+        _spellHint.fontSize = 14;
+        _spellHint.rectTransform.sizeDelta = new Vector2(390f, warm ? 56 : 42);
+        // Whelp status in order of precedence: unavailable, fallen with countdown, ready to
+        // resummon, live whelp health, ready to call.
+        string whelpState = _dragonBroken ? "Companion save unavailable"
+            : _dragon.Fallen
+                ? (_dragon.Remaining(DragonNow) > 0L
+                    ? $"Fallen · {_dragon.Remaining(DragonNow)}s" : "Ready to resummon")
+                : whelp != null
+                    ? $"Whelp · {whelp.GetHealth():0}/{whelp.GetMaxHealth():0} HP" : "Whelp · Ready to call";
+        long warmWait = _dragon.Cooldown("warm", DragonNow);
+        _spellHint.text = BindName(CompanionButton) + " · Stoop on target · "
+            + (_dragonBroken ? "unavailable"
+                : _dragon.Fallen || whelp == null ? "no whelp"
+                : _dragonFlight.Ready(tune) ? "Ready"
+                : $"{_dragonFlight.Height * 100f:0}% of {tune.StoopFloor * 100f:0}% height")
+            + "\n" + BindName(CompanionButton) + " · Call whelp · " + whelpState
+            + (warm
+                ? "\n" + "Crouch + " + BindName(CompanionButton) + " · Warm the Scales"
+                  + (warmWait > 0L ? $" · {warmWait}s" : "")
+                : "");
+        if (_dragonHealth == null && _progressHudFill != null)
+            _dragonHealth = Skin(Rect(_progressHud, "WhelpHealth",
+                320f, 39f, 180f, 3f), _progressHudFill,
+                new Color(0.70f, 0.60f, 0.40f, 0.65f));
+        if (_dragonHeight == null && _progressHudFill != null)
+            _dragonHeight = Skin(Rect(_progressHud, "WhelpHeight",
+                320f, 44f, 180f, 3f), _progressHudFill,
+                new Color(0.55f, 0.75f, 0.95f, 0.65f));
+        bool present = !_dragonBroken && !_dragon.Fallen;
+        if (_dragonHealth != null)
+        {
+            _dragonHealth.gameObject.SetActive(present);
+            _dragonHealth.rectTransform.sizeDelta = new Vector2(
+                180f * Mathf.Clamp01(_dragon.HealthFraction), 3f);
+        }
+        if (_dragonHeight != null)
+        {
+            _dragonHeight.gameObject.SetActive(present);
+            _dragonHeight.rectTransform.sizeDelta = new Vector2(
+                180f * Mathf.Clamp01(_dragonFlight.Height), 3f);
+        }
+    }
+
 }

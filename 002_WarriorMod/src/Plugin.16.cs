@@ -7,7 +7,6 @@ global using BepInEx;
 global using BepInEx.Configuration;
 global using HarmonyLib;
 global using Jotunn.Configs;
-global using Jotunn.Entities;
 global using Jotunn.Managers;
 global using Jotunn.Utils;
 global using UnityEngine;

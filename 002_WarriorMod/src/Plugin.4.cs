@@ -329,6 +329,9 @@ namespace Warrior.Mod
             // art below throws. It is reconfigured at the end once the target is known.
             pulse.Configure(duration, actor, null, false, tint, null);
             var feet = actor != null ? actor.transform.position : position - Vector3.up;
+            // Ground effects play at the defender's feet, the others where the hit landed.
+            void Dv(string prefab, float scale, bool grounded) =>
+                DefenseNativeArt(root, EffectPrefab(prefab), grounded ? feet : position, scale, tint);
             if (id == "mage" || id == "warlock")
             {
                 var staffShield = ObjectDB.instance?.GetStatusEffect(

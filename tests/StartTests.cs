@@ -1,0 +1,21 @@
+using System.Linq;
+using HarmonyLib;
+using Warrior.Mod;
+using Xunit;
+
+namespace Warrior.Tests
+{
+    public class StartTests : WorldTest
+    {
+        [Fact]
+        public void PluginStartsPatchesRaisesTheStoneAndShowsNoOath()
+        {
+            Frames(60);
+            Assert.True(Plugin.enabled);
+            Assert.Contains(Harmony.GetAllPatchedMethods(), m => m.DeclaringType == typeof(Character) && m.Name == "ApplyDamage");
+            Assert.Contains(UnityEngine.Object.FindObjectsByType<Oathstone>(UnityEngine.FindObjectsSortMode.None), s => s != null);
+            Assert.Equal("No oath", HudText("ClassLevel"));
+            Assert.Equal("Visit an Oathstone", HudText("Experience"));
+        }
+    }
+}
