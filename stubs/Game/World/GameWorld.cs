@@ -5,6 +5,7 @@
 // local player standing by the temple. Stop tears it all down so that Start can run again.
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using SoftReferenceableAssets;
 using UnityEngine;
 using Object = UnityEngine.Object;
@@ -38,7 +39,7 @@ public static class GameWorld
         "SwordBlackmetal", "SwordBronze", "SwordIron", "SwordMistwalker", "SwordSilver", "THSwordKrom",
         "Thunderstone", "TrophyBoar", "TrophyDeer", "TrophyDragonQueen", "TrophyGreydwarf", "TrophyHatchling",
         "TrophySkeleton", "TrophyWolf", "WolfFang", "WolfPelt", "Wood", "YggdrasilWood", "Coins", "Amber", "Ruby",
-        "skeleton_bow", "skeleton_sword"
+        "skeleton_bow", "skeleton_sword", "AxeDualBronze"
     };
 
     /// <summary>Effect prefabs (ZNetScene) the plug-in plays by name.</summary>
@@ -279,7 +280,10 @@ public static class GameWorld
         if (type == ItemDrop.ItemData.ItemType.Shield) shared.m_blockPower = 10f * tier;
         if (type is ItemDrop.ItemData.ItemType.Helmet or ItemDrop.ItemData.ItemType.Chest or ItemDrop.ItemData.ItemType.Legs)
             shared.m_armor = 2f + 2f * tier;
-        if (skill == Skills.SkillType.Bows) shared.m_attack.m_attackProjectile = Projectile(name + "_projectile", 5f, 0f, "vfx_arrowhit");
+        // Arrows are ammunition: they carry the flight a bow gives them.
+        if (skill == Skills.SkillType.Bows || Is("Arrow")) shared.m_attack.m_attackProjectile = Projectile(name + "_projectile", 5f, 0f, "vfx_arrowhit");
+        // A pair of axes, held as one in the dual-axe stance.
+        if (Is("AxeDual")) shared.m_animationState = ItemDrop.ItemData.AnimationState.DualAxes;
         if (skill == Skills.SkillType.Spears)
         {
             shared.m_secondaryAttack.m_attackAnimation = "throw";
@@ -503,8 +507,27 @@ public static class GameWorld
         hand.transform.SetParent(go.transform, false);
         hand.transform.localPosition = new Vector3(0.3f, 1.2f, 0.2f);
         go.AddComponent<VisEquipment>().m_rightHand = hand.transform;
+        go.AddComponent<Animator>().parameters = AttackTriggers();
         ZNetScene.instance.AddPrefab(go);
         return go;
+    }
+
+    /// <summary>The body's animation triggers: one for every attack of every item, one per step of a chain.</summary>
+    private static AnimatorControllerParameter[] AttackTriggers()
+    {
+        var names = new List<string>();
+        foreach (GameObject item in ObjectDB.instance.m_items)
+        {
+            ItemDrop.ItemData.SharedData shared = item.GetComponent<ItemDrop>().m_itemData.m_shared;
+            foreach (Attack attack in new[] { shared.m_attack, shared.m_secondaryAttack })
+            {
+                if (attack.m_attackAnimation.Length == 0) continue;
+                int steps = Math.Max(attack.m_attackChainLevels, attack.m_attackRandomAnimations);
+                if (steps <= 1) names.Add(attack.m_attackAnimation);
+                else for (int i = 0; i < steps; i++) names.Add(attack.m_attackAnimation + i);
+            }
+        }
+        return names.Distinct().Select(n => new AnimatorControllerParameter { name = n, type = AnimatorControllerParameterType.Trigger }).ToArray();
     }
 
     /// <summary>Removes a played effect after a while, as effects end by themselves.</summary>
