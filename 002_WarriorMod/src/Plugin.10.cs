@@ -388,7 +388,8 @@ public sealed partial class Plugin
             StartCoroutine(ReleaseNova(player, spell, released, origin, tune, damage));
             return;
         }
-        int count = spell.Kind == SpellKind.Bolt ? 1
+        // A volley fires one missile per release; the coroutine repeats the release.
+        int count = spell.Kind == SpellKind.Volley ? 1
             : spell.Id == "m_ember" ? tune.EmberBolts
             : spell.Id == "m_storm" ? tune.StormBolts
             : spell.Count;

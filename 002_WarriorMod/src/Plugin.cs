@@ -101,7 +101,7 @@ namespace Warrior.Mod
         private const float VfxWindow = 5f;
         private const float VfxReach = 80f;
         private const float VfxBeatTtl = 2f;
-        private bool _vfxRpcRegistered;
+        private ZRoutedRpc _vfxRpcRegistered;
 
         private ConfigEntry<bool> _bloodMoonEnabled;
         private ConfigEntry<int> _bloodMoonInterval;
@@ -858,13 +858,13 @@ namespace Warrior.Mod
         }
 
         /// <summary>
-        /// Registration is idempotent. It returns early while ZRoutedRpc does not exist yet, and
-        /// the flag is only set after it succeeds, so calling it again later completes
-        /// registration.
+        /// Registration runs once per routed RPC, so a new session's is registered again. It returns
+        /// early while ZRoutedRpc does not exist yet, and the instance is only kept after it
+        /// succeeds, so calling it again later completes registration.
         /// </summary>
         private void RegisterAbilityVfx()
         {
-            if (_vfxRpcRegistered || ZRoutedRpc.instance == null)
+            if (_vfxRpcRegistered == ZRoutedRpc.instance || ZRoutedRpc.instance == null)
             {
                 return;
             }
@@ -872,7 +872,7 @@ namespace Warrior.Mod
             // The RPC name includes a suffix, so clients using a different payload layout will not
             // decode each other's messages.
             ZRoutedRpc.instance.Register<ZPackage>(VfxRpc, ReceiveAbilityVfx);
-            _vfxRpcRegistered = true;
+            _vfxRpcRegistered = ZRoutedRpc.instance;
             Logger.LogInfo("Oathbound ability visuals: one routed RPC, drawn by every client that is told about it.");
         }
     }
