@@ -1,5 +1,5 @@
 // Stand-in for the game's small global services: the stable string hash, the log, the version string, text
-// localisation, the game-rate settings and the (never playing) cutscene manager.
+// localisation, the game-rate settings, the local player's spawn and the (never playing) cutscene manager.
 using System.Collections.Generic;
 using System.Text;
 using UnityEngine;
@@ -71,7 +71,16 @@ public class Game : MonoBehaviour
     /// <summary>World setting: how often random events come (0 = never).</summary>
     public static float m_eventRate = 1f;
 
+    /// <summary>The local player the start made, still asleep; it wakes at the start of the first frame.</summary>
+    internal GameObject m_spawning;
+
     private void Awake() => instance = this;
+
+    private void Start()
+    {
+        if (m_spawning != null) m_spawning.SetActive(true);
+        m_spawning = null;
+    }
 
     private void OnDestroy()
     {

@@ -2,9 +2,10 @@
 // client. It makes the network (ZNet, ZDOMan, ZRoutedRpc, ZNetScene), the item, creature and effect prefabs the
 // plug-in looks up by name, ObjectDB with the items and the staff shield effect, the zones (flat ground, the
 // start temple, the rune stone location), weather and random events, the HUD and screens, the camera, and the
-// local player standing by the temple. Stop tears it all down so that Start can run again.
+// local player by the temple, who wakes on the first frame. Stop tears it all down so that Start can run again.
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using SoftReferenceableAssets;
 using UnityEngine;
 using Object = UnityEngine.Object;
@@ -101,7 +102,7 @@ public static class GameWorld
 
     private static GameObject s_prefabs;
 
-    /// <summary>Brings up the world and returns the local player (also Player.m_localPlayer).</summary>
+    /// <summary>Brings up the world and returns the local player (also Player.m_localPlayer), who wakes on the first frame.</summary>
     public static Player Start()
     {
         if (ZNet.instance != null || s_prefabs != null) Stop();
@@ -147,7 +148,13 @@ public static class GameWorld
                      typeof(Chat), typeof(Menu), typeof(StoreGui), typeof(TextInput), typeof(Console), typeof(GameCamera) })
             new GameObject(screen.Name).AddComponent(screen);
 
-        GameObject player = Object.Instantiate(PlayerPrefab(), site.transform.position + new Vector3(0f, 0f, 3f), Quaternion.identity);
+        // The player is made asleep and wakes on the game's first frame (Game.Start), as the game spawns its player
+        // once the world runs: after the loader has started the plug-ins, whose patches see it wake.
+        GameObject prefab = PlayerPrefab();
+        prefab.SetActive(false);
+        GameObject player = Object.Instantiate(prefab, site.transform.position + new Vector3(0f, 0f, 3f), Quaternion.identity);
+        prefab.SetActive(true);
+        Game.instance.m_spawning = player;
         Player.m_localPlayer = player.GetComponent<Player>();
         return Player.m_localPlayer;
     }
@@ -408,7 +415,7 @@ public static class GameWorld
         ZNetScene.instance.AddPrefab(go);
     }
 
-    /// <summary>The skeleton the blood staff raises: armed with a bow or a sword, and tameable.</summary>
+    /// <summary>The skeleton the blood staff raises: armed with a bow or a sword, tameable, and leaving its bones when it falls.</summary>
     private static void SkeletonSummon()
     {
         GameObject go = Body("SkeletonSummon", 1.8f);
@@ -419,6 +426,7 @@ public static class GameWorld
         humanoid.m_randomWeapon = new[] { ObjectDB.instance.GetItemPrefab("skeleton_bow"), ObjectDB.instance.GetItemPrefab("skeleton_sword") };
         go.AddComponent<MonsterAI>();
         go.AddComponent<Tameable>();
+        go.AddComponent<CharacterDrop>().m_drops.Add(new CharacterDrop.Drop { m_prefab = ObjectDB.instance.GetItemPrefab("BoneFragments") });
         ZNetScene.instance.AddPrefab(go);
         ObjectDB.instance.GetItemPrefab("StaffSkeleton").GetComponent<ItemDrop>().m_itemData.m_shared.m_attack
             .m_attackProjectile.GetComponent<SpawnAbility>().m_spawnPrefab = new[] { go };
@@ -503,8 +511,27 @@ public static class GameWorld
         hand.transform.SetParent(go.transform, false);
         hand.transform.localPosition = new Vector3(0.3f, 1.2f, 0.2f);
         go.AddComponent<VisEquipment>().m_rightHand = hand.transform;
+        go.AddComponent<Animator>().parameters = AttackTriggers();
         ZNetScene.instance.AddPrefab(go);
         return go;
+    }
+
+    /// <summary>The body's animation triggers: one for every attack of every item, one per step of a chain.</summary>
+    private static AnimatorControllerParameter[] AttackTriggers()
+    {
+        var names = new List<string>();
+        foreach (GameObject item in ObjectDB.instance.m_items)
+        {
+            ItemDrop.ItemData.SharedData shared = item.GetComponent<ItemDrop>().m_itemData.m_shared;
+            foreach (Attack attack in new[] { shared.m_attack, shared.m_secondaryAttack })
+            {
+                if (attack.m_attackAnimation.Length == 0) continue;
+                int steps = Math.Max(attack.m_attackChainLevels, attack.m_attackRandomAnimations);
+                if (steps <= 1) names.Add(attack.m_attackAnimation);
+                else for (int i = 0; i < steps; i++) names.Add(attack.m_attackAnimation + i);
+            }
+        }
+        return names.Distinct().Select(n => new AnimatorControllerParameter { name = n, type = AnimatorControllerParameterType.Trigger }).ToArray();
     }
 
     /// <summary>Removes a played effect after a while, as effects end by themselves.</summary>
