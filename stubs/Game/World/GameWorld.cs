@@ -2,7 +2,7 @@
 // client. It makes the network (ZNet, ZDOMan, ZRoutedRpc, ZNetScene), the item, creature and effect prefabs the
 // plug-in looks up by name, ObjectDB with the items and the staff shield effect, the zones (flat ground, the
 // start temple, the rune stone location), weather and random events, the HUD and screens, the camera, and the
-// local player standing by the temple. Stop tears it all down so that Start can run again.
+// local player by the temple, who wakes on the first frame. Stop tears it all down so that Start can run again.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -102,7 +102,7 @@ public static class GameWorld
 
     private static GameObject s_prefabs;
 
-    /// <summary>Brings up the world and returns the local player (also Player.m_localPlayer).</summary>
+    /// <summary>Brings up the world and returns the local player (also Player.m_localPlayer), who wakes on the first frame.</summary>
     public static Player Start()
     {
         if (ZNet.instance != null || s_prefabs != null) Stop();
@@ -148,7 +148,13 @@ public static class GameWorld
                      typeof(Chat), typeof(Menu), typeof(StoreGui), typeof(TextInput), typeof(Console), typeof(GameCamera) })
             new GameObject(screen.Name).AddComponent(screen);
 
-        GameObject player = Object.Instantiate(PlayerPrefab(), site.transform.position + new Vector3(0f, 0f, 3f), Quaternion.identity);
+        // The player is made asleep and wakes on the game's first frame (Game.Start), as the game spawns its player
+        // once the world runs: after the loader has started the plug-ins, whose patches see it wake.
+        GameObject prefab = PlayerPrefab();
+        prefab.SetActive(false);
+        GameObject player = Object.Instantiate(prefab, site.transform.position + new Vector3(0f, 0f, 3f), Quaternion.identity);
+        prefab.SetActive(true);
+        Game.instance.m_spawning = player;
         Player.m_localPlayer = player.GetComponent<Player>();
         return Player.m_localPlayer;
     }
@@ -412,7 +418,7 @@ public static class GameWorld
         ZNetScene.instance.AddPrefab(go);
     }
 
-    /// <summary>The skeleton the blood staff raises: armed with a bow or a sword, and tameable.</summary>
+    /// <summary>The skeleton the blood staff raises: armed with a bow or a sword, tameable, and leaving its bones when it falls.</summary>
     private static void SkeletonSummon()
     {
         GameObject go = Body("SkeletonSummon", 1.8f);
@@ -423,6 +429,7 @@ public static class GameWorld
         humanoid.m_randomWeapon = new[] { ObjectDB.instance.GetItemPrefab("skeleton_bow"), ObjectDB.instance.GetItemPrefab("skeleton_sword") };
         go.AddComponent<MonsterAI>();
         go.AddComponent<Tameable>();
+        go.AddComponent<CharacterDrop>().m_drops.Add(new CharacterDrop.Drop { m_prefab = ObjectDB.instance.GetItemPrefab("BoneFragments") });
         ZNetScene.instance.AddPrefab(go);
         ObjectDB.instance.GetItemPrefab("StaffSkeleton").GetComponent<ItemDrop>().m_itemData.m_shared.m_attack
             .m_attackProjectile.GetComponent<SpawnAbility>().m_spawnPrefab = new[] { go };
