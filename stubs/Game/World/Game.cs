@@ -1,5 +1,5 @@
 // Stand-in for the game's small global services: the stable string hash, the log, the version string, text
-// localisation, the game-rate settings and the (never playing) cutscene manager.
+// localisation, the game-rate settings, the spawn of the local player and the (never playing) cutscene manager.
 using System.Collections.Generic;
 using System.Text;
 using UnityEngine;
@@ -72,6 +72,12 @@ public class Game : MonoBehaviour
     public static float m_eventRate = 1f;
 
     private void Awake() => instance = this;
+
+    /// <summary>Spawns the local player into the running world: it wakes now, on the first frame.</summary>
+    private void Start()
+    {
+        if (Player.m_localPlayer != null) Player.m_localPlayer.gameObject.SetActive(true);
+    }
 
     private void OnDestroy()
     {

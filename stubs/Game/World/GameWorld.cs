@@ -2,7 +2,8 @@
 // client. It makes the network (ZNet, ZDOMan, ZRoutedRpc, ZNetScene), the item, creature and effect prefabs the
 // plug-in looks up by name, ObjectDB with the items and the staff shield effect, the zones (flat ground, the
 // start temple, the rune stone location), weather and random events, the HUD and screens, the camera, and the
-// local player standing by the temple. Stop tears it all down so that Start can run again.
+// local player standing by the temple, who wakes when Game spawns it on the first frame (after the loader has
+// started the plug-ins, as in the game). Stop tears it all down so that Start can run again.
 using System;
 using System.Collections.Generic;
 using SoftReferenceableAssets;
@@ -503,6 +504,8 @@ public static class GameWorld
         hand.transform.SetParent(go.transform, false);
         hand.transform.localPosition = new Vector3(0.3f, 1.2f, 0.2f);
         go.AddComponent<VisEquipment>().m_rightHand = hand.transform;
+        // Copies start inactive: the player wakes when Game spawns it.
+        go.SetActive(false);
         ZNetScene.instance.AddPrefab(go);
         return go;
     }
