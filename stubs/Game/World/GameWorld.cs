@@ -333,6 +333,8 @@ public static class GameWorld
             }
             if (skill == Skills.SkillType.Axes) damages.m_chop = damage * 0.5f;
             shared.m_damages = damages;
+            // A weapon (bare hands too) parries with half its damage; shields get their own power.
+            shared.m_blockPower = damage * 0.5f;
             shared.m_attack.m_attackAnimation = "attack_" + skill.ToString().ToLowerInvariant();
             shared.m_attack.m_attackStamina = twoHanded ? 14f : 8f;
             shared.m_attack.m_attackRange = skill is Skills.SkillType.Spears or Skills.SkillType.Polearms ? range + 1f : range;
