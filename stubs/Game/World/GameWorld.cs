@@ -279,7 +279,11 @@ public static class GameWorld
         ItemDrop.ItemData.SharedData shared = go.GetComponent<ItemDrop>().m_itemData.m_shared;
         if (type == ItemDrop.ItemData.ItemType.Shield) shared.m_blockPower = 10f * tier;
         if (type is ItemDrop.ItemData.ItemType.Helmet or ItemDrop.ItemData.ItemType.Chest or ItemDrop.ItemData.ItemType.Legs)
+        {
             shared.m_armor = 2f + 2f * tier;
+            // Armour weighs on its wearer's movement, 1% per tier.
+            shared.m_movementModifier = -0.01f * tier;
+        }
         if (skill == Skills.SkillType.Bows) shared.m_attack.m_attackProjectile = Projectile(name + "_projectile", 5f, 0f, "vfx_arrowhit");
         if (skill == Skills.SkillType.Spears)
         {
