@@ -285,7 +285,11 @@ public static class GameWorld
         ItemDrop.ItemData.SharedData shared = go.GetComponent<ItemDrop>().m_itemData.m_shared;
         if (type == ItemDrop.ItemData.ItemType.Shield) shared.m_blockPower = 10f * tier;
         if (type is ItemDrop.ItemData.ItemType.Helmet or ItemDrop.ItemData.ItemType.Chest or ItemDrop.ItemData.ItemType.Legs)
+        {
             shared.m_armor = 2f + 2f * tier;
+            // Armour weighs on its wearer's movement, 1% per tier.
+            shared.m_movementModifier = -0.01f * tier;
+        }
         // Arrows are ammunition: they carry the flight a bow gives them.
         if (skill == Skills.SkillType.Bows || Is("Arrow")) shared.m_attack.m_attackProjectile = Projectile(name + "_projectile", 5f, 0f, "vfx_arrowhit");
         // A pair of axes, held as one in the dual-axe stance.
@@ -342,6 +346,8 @@ public static class GameWorld
             }
             if (skill == Skills.SkillType.Axes) damages.m_chop = damage * 0.5f;
             shared.m_damages = damages;
+            // A weapon (bare hands too) parries with half its damage; shields get their own power.
+            shared.m_blockPower = damage * 0.5f;
             shared.m_attack.m_attackAnimation = "attack_" + skill.ToString().ToLowerInvariant();
             shared.m_attack.m_attackStamina = twoHanded ? 14f : 8f;
             shared.m_attack.m_attackRange = skill is Skills.SkillType.Spears or Skills.SkillType.Polearms ? range + 1f : range;
