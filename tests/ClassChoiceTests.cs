@@ -126,6 +126,19 @@ namespace Warrior.Tests
         }
 
         [Fact]
+        public void OathListScrollsOneStepPerWheelNotch()
+        {
+            Transform screen = OpenAtStone();
+            var events = new GameObject("EventSystem");
+            events.AddComponent<UnityEngine.EventSystems.EventSystem>();
+            events.AddComponent<UnityEngine.EventSystems.BaseInputModule>().scrollDeltaPerTick = 120f;
+            ScrollRect list = Find<ScrollRect>(screen, "Classes");
+            float top = list.content.anchoredPosition.y;
+            list.OnScroll(new UnityEngine.EventSystems.PointerEventData(UnityEngine.EventSystems.EventSystem.current) { scrollDelta = new Vector2(0f, -120f) });
+            Assert.Equal(top + 144f, list.content.anchoredPosition.y, 3);
+        }
+
+        [Fact]
         public void EquippingAGreatswordOrCarryingADragonTearUnlocksItsClass()
         {
             Give(Player, "THSwordKrom");

@@ -110,7 +110,7 @@ namespace Warrior.Mod {
             field.SetTextWithoutNotify(_classQuery); field.onValueChanged.AddListener(query => { _classQuery = query; FilterClasses(); }); }
         private UnityEngine.UI.ScrollRect PickerScroll(Transform parent, string name, float x, float y, float width, float height, float sensitivity) {
             var viewport = Rect(parent, name, x, y, width, height); viewport.gameObject.AddComponent<RectMask2D>(); Skin(viewport, _cardSkin, new Color(0, 0, 0, .25f)).raycastTarget = true;
-            var content = Rect(viewport, "Content", 0f, 0f, width, height); var scroll = viewport.gameObject.AddComponent<UnityEngine.UI.ScrollRect>();
+            var content = Rect(viewport, "Content", 0f, 0f, width, height); var scroll = viewport.gameObject.AddComponent<NotchScrollRect>();
             scroll.content = content; scroll.viewport = viewport; scroll.horizontal = false; scroll.movementType = UnityEngine.UI.ScrollRect.MovementType.Clamped; scroll.scrollSensitivity = sensitivity; scroll.decelerationRate = .08f;
             var barRoot = Rect(parent, name + "Scrollbar", x + width + 8f, y, 18f, height); Skin(barRoot, _cardSkin, new Color(.08f, .07f, .05f, .9f)).raycastTarget = true;
             var area = Rect(barRoot, "SlidingArea", 3f, 3f, 12f, height - 6f); var handle = Rect(area, "Handle", 0f, 0f, 0f, 0f); handle.anchorMin = Vector2.zero; handle.anchorMax = Vector2.one; handle.offsetMin = handle.offsetMax = Vector2.zero;
