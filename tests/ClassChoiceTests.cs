@@ -47,6 +47,7 @@ namespace Warrior.Tests
             var plugin = (Plugin)Chainloader.LoadPlugins(typeof(Plugin).Assembly).Single();
             EngineLoop.Run(310, 0.1f);
             Assert.Contains((MessageHud.MessageType.TopLeft, "No Oathbound class access - see the mod log"), MessageHud.instance.m_shown);
+            Assert.Equal("No class access", HudText("Experience"));
             Assert.Empty(Object.FindObjectsByType<Oathstone>(FindObjectsSortMode.None));
 
             SynchronizationManager.Instance.Synchronize(plugin.Config, plugin.Config);

@@ -385,6 +385,8 @@ public sealed partial class Plugin : BaseUnityPlugin
         if (_classAccessStalled
             || Time.unscaledTime - _classAccessWaitSince < ClassAccessGraceSeconds) return;
         _classAccessStalled = true;
+        // -1 forces the progress HUD to redraw with the stalled hint.
+        _progressHudXp = -1;
         Logger.LogWarning("Oathbound class access was never granted on this client after "
             + 30 + "s. The server delivered no class-access setting, so"
             + " neither the Oathstone nor the Classes button can be created here. Check that the"
