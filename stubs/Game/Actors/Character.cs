@@ -339,7 +339,11 @@ public class Character : MonoBehaviour, IDestructible
 
     public bool IsTamed() => m_tamed;
 
-    public void SetTamed(bool tamed) => m_tamed = tamed;
+    public void SetTamed(bool tamed)
+    {
+        m_tamed = tamed;
+        if (m_nview != null && m_nview.IsValid()) m_nview.GetZDO().Set(ZDOVars.s_tamed, tamed);
+    }
 
     public bool IsOnGround() => m_onGround || m_flying;
 
