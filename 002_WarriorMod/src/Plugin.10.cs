@@ -599,14 +599,7 @@ public sealed partial class Plugin
         {
             _spellHint.gameObject.SetActive(true);
             Character companion = CurrentHunterPet();
-            // Companion status in order of precedence: unavailable, fallen with countdown, ready
-            // to resummon, live wolf health, ready to call.
-            string companionState = _hunterBroken ? "Companion save unavailable"
-                : _hunter.Fallen
-                    ? (_hunter.Remaining(HunterNow) > 0L
-                        ? $"Fallen · {_hunter.Remaining(HunterNow)}s" : "Ready to resummon")
-                    : companion != null
-                        ? $"Wolf · {companion.GetHealth():0}/{companion.GetMaxHealth():0} HP" : "Wolf · Ready to call";
+            string companionState = CompanionState(_hunterBroken, _hunter.Fallen, _hunter.Remaining(HunterNow), companion, "Wolf");
             long orderWait = _hunter.Cooldown("command", HunterNow);
             _spellHint.text = BindName(CompanionButton) + " · Set upon target · "
                 + (_hunterBroken ? "unavailable"
@@ -675,6 +668,15 @@ public sealed partial class Plugin
     }
 
     /// <summary>
+    /// Companion status in order of precedence: unavailable, fallen with countdown, ready to
+    /// resummon, live health, ready to call.
+    /// </summary>
+    private static string CompanionState(bool broken, bool fallen, long remaining, Character pet, string noun) =>
+        broken ? "Companion save unavailable"
+        : fallen ? (remaining > 0L ? $"Fallen · {remaining}s" : "Ready to resummon")
+        : pet != null ? $"{noun} · {pet.GetHealth():0}/{pet.GetMaxHealth():0} HP" : noun + " · Ready to call";
+
+    /// <summary>
     /// The Dragonsworn hint: the stoop and call lines as the hunter's, with the whelp's health
     /// and banked height as two thin bars under them.
     /// </summary>
@@ -687,14 +689,7 @@ public sealed partial class Plugin
         _spellHint.gameObject.SetActive(true);
         _spellHint.fontSize = 14;
         _spellHint.rectTransform.sizeDelta = new Vector2(390f, warm ? 56 : 42);
-        // Whelp status in order of precedence: unavailable, fallen with countdown, ready to
-        // resummon, live whelp health, ready to call.
-        string whelpState = _dragonBroken ? "Companion save unavailable"
-            : _dragon.Fallen
-                ? (_dragon.Remaining(DragonNow) > 0L
-                    ? $"Fallen · {_dragon.Remaining(DragonNow)}s" : "Ready to resummon")
-                : whelp != null
-                    ? $"Whelp · {whelp.GetHealth():0}/{whelp.GetMaxHealth():0} HP" : "Whelp · Ready to call";
+        string whelpState = CompanionState(_dragonBroken, _dragon.Fallen, _dragon.Remaining(DragonNow), whelp, "Whelp");
         long warmWait = _dragon.Cooldown("warm", DragonNow);
         _spellHint.text = BindName(CompanionButton) + " · Stoop on target · "
             + (_dragonBroken ? "unavailable"
