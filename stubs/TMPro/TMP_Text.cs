@@ -33,14 +33,6 @@ namespace TMPro
         Truncate
     }
 
-    [System.Flags]
-    public enum FontStyles
-    {
-        Normal = 0,
-        Bold = 1,
-        Italic = 2
-    }
-
     public class TMP_FontAsset : ScriptableObject
     {
     }
@@ -53,7 +45,6 @@ namespace TMPro
         public string text = "";
         public TMP_FontAsset font;
         public float fontSize = 36f;
-        public FontStyles fontStyle;
         public TextAlignmentOptions alignment = TextAlignmentOptions.TopLeft;
         public TextWrappingModes textWrappingMode = TextWrappingModes.Normal;
         public TextOverflowModes overflowMode;
@@ -63,12 +54,6 @@ namespace TMPro
         public bool enableAutoSizing;
         public float fontSizeMin = 18f;
         public float fontSizeMax = 72f;
-
-        public bool enableWordWrapping
-        {
-            get => textWrappingMode != TextWrappingModes.NoWrap;
-            set => textWrappingMode = value ? TextWrappingModes.Normal : TextWrappingModes.NoWrap;
-        }
 
         /// <summary>Rebuilds the text's geometry; there is none to build.</summary>
         public void ForceMeshUpdate() { }

@@ -21,12 +21,6 @@ namespace UnityEngine
             if (obj) EngineLoop.QueueDestroy(obj);
         }
 
-        /// <summary>Destroys the object at once.</summary>
-        public static void DestroyImmediate(Object obj)
-        {
-            if (obj) EngineLoop.DestroyNow(obj);
-        }
-
         /// <summary>There are no scenes to unload: nothing to do.</summary>
         public static void DontDestroyOnLoad(Object target) { }
 

@@ -78,8 +78,6 @@ namespace UnityEngine
 
         public int childCount => m_children.Count;
 
-        public Transform GetChild(int index) => m_children[index];
-
         public void SetParent(Transform parent) => SetParent(parent, true);
 
         /// <summary>Moves this transform under parent (null: to the root), as the last child; with

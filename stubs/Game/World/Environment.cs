@@ -45,12 +45,6 @@ public class EnvMan : MonoBehaviour
 
     [MethodImpl(MethodImplOptions.NoInlining)]
     public EnvSetup GetCurrentEnvironment() => m_currentEnv;
-
-    /// <summary>How far the current day has run: 0 at midnight, 0.5 at noon.</summary>
-    public float GetDayFraction() => ZNet.instance == null ? 0.5f : (float)(ZNet.instance.GetTimeSeconds() % m_dayLengthSec / m_dayLengthSec);
-
-    /// <summary>The number of the current day.</summary>
-    public int GetDay() => ZNet.instance == null ? 0 : (int)(ZNet.instance.GetTimeSeconds() / m_dayLengthSec);
 }
 
 public class RandomEvent

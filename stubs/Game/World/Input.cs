@@ -35,7 +35,6 @@ public class ZInput
 
     public static bool GetButton(string name) => Key(name, out KeyCode key) && Input.GetKey(key);
     public static bool GetButtonDown(string name) => Key(name, out KeyCode key) && Input.GetKeyDown(key);
-    public static bool GetButtonUp(string name) => Key(name, out KeyCode key) && Input.GetKeyUp(key);
 
     private static bool Key(string name, out KeyCode key)
     {

@@ -41,8 +41,6 @@ public class ZNet : MonoBehaviour
 
     public bool IsServer() => m_isServer;
 
-    /// <summary>The process also runs a local player, so it is never a dedicated server.</summary>
-    public bool IsDedicated() => false;
 
     /// <summary>Connects a peer with that id over a loopback connection; see OnNewConnection.</summary>
     public ZNetPeer Connect(long uid)

@@ -30,28 +30,9 @@ namespace UnityEngine.UI
             Filled
         }
 
-        public enum FillMethod
-        {
-            Horizontal,
-            Vertical,
-            Radial90,
-            Radial180,
-            Radial360
-        }
-
         public Sprite sprite;
         public Type type;
-        public FillMethod fillMethod;
         public bool preserveAspect;
-        public float pixelsPerUnitMultiplier = 1f;
-        [SerializeField] private float m_FillAmount = 1f;
-
-        /// <summary>Shown part of a filled image, 0 to 1.</summary>
-        public float fillAmount
-        {
-            get => m_FillAmount;
-            set => m_FillAmount = Mathf.Clamp01(value);
-        }
     }
 
     /// <summary>Finds the graphics of its canvas under the pointer; nothing raycasts here.</summary>

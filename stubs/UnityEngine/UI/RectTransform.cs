@@ -5,12 +5,6 @@ namespace UnityEngine
 {
     public class RectTransform : Transform
     {
-        public enum Axis
-        {
-            Horizontal,
-            Vertical
-        }
-
         [SerializeField] private Vector2 m_AnchorMin = new Vector2(0.5f, 0.5f);
         [SerializeField] private Vector2 m_AnchorMax = new Vector2(0.5f, 0.5f);
         [SerializeField] private Vector2 m_Pivot = new Vector2(0.5f, 0.5f);
@@ -83,15 +77,6 @@ namespace UnityEngine
                 Vector2 size = Size(ParentRect().size);
                 return new Rect(-m_Pivot.x * size.x, -m_Pivot.y * size.y, size.x, size.y);
             }
-        }
-
-        public void SetSizeWithCurrentAnchors(Axis axis, float size)
-        {
-            Vector2 parentSize = ParentRect().size;
-            Vector2 delta = m_SizeDelta;
-            if (axis == Axis.Horizontal) delta.x = size - parentSize.x * (m_AnchorMax.x - m_AnchorMin.x);
-            else delta.y = size - parentSize.y * (m_AnchorMax.y - m_AnchorMin.y);
-            sizeDelta = delta;
         }
 
         /// <summary>Fills the four corners in world space: bottom-left, top-left, top-right, bottom-right.</summary>

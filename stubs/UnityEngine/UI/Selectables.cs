@@ -16,10 +16,6 @@ namespace UnityEngine.UI
 
     public struct SpriteState
     {
-        public Sprite highlightedSprite;
-        public Sprite pressedSprite;
-        public Sprite selectedSprite;
-        public Sprite disabledSprite;
     }
 
     public struct Navigation
