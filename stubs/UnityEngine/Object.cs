@@ -50,12 +50,6 @@ namespace UnityEngine
         public static T[] FindObjectsByType<T>(FindObjectsSortMode sortMode) where T : Object =>
             EngineLoop.FindObjects<T>(false).ToArray();
 
-        public static T FindObjectOfType<T>() where T : Object
-        {
-            List<T> found = EngineLoop.FindObjects<T>(false);
-            return found.Count > 0 ? found[0] : null;
-        }
-
         public static bool operator ==(Object a, Object b)
         {
             bool aNull = a is null || a.m_destroyed;
