@@ -8,7 +8,7 @@ namespace Warrior.Tests
     public class StartTests : WorldTest
     {
         [Fact]
-        public void PluginStartsPatchesRaisesTheStoneAndShowsNoOath()
+        public void PluginStartsPatchesRaisesTheStoneShowsNoOathAndUnpatchesOnDestroy()
         {
             Frames(60);
             Assert.True(Plugin.enabled);
@@ -16,6 +16,11 @@ namespace Warrior.Tests
             Assert.Contains(UnityEngine.Object.FindObjectsByType<Oathstone>(UnityEngine.FindObjectsSortMode.None), s => s != null);
             Assert.Equal("No oath", HudText("ClassLevel"));
             Assert.Equal("Visit an Oathstone", HudText("Experience"));
+
+            UnityEngine.Object.Destroy(Plugin.gameObject);
+            Frames(1);
+            Assert.DoesNotContain(Harmony.GetAllPatchedMethods(), m => Harmony.GetPatchInfo(m).Owners.Contains(Plugin.Id));
+            Assert.Null(Hud.instance.transform.Find("hudroot/OathboundProgress"));
         }
     }
 }
