@@ -450,7 +450,7 @@ namespace Warrior.Mod
                 // The token check ties the guard to the current bond. A mismatch leaves the hit
                 // untouched.
                 if (ownerZdo == null || ownerZdo.GetString(HunterToken, "") != zdo.GetString(HunterToken, "")) return;
-                float soak = Mathf.Clamp(ownerZdo.GetFloat("oathbound.hunter.guard", 1f), ImpactGlowSeconds, 1f);
+                float soak = Mathf.Clamp(ownerZdo.GetFloat("oathbound.hunter.guard", 1f), 0.45f, 1f);
                 if (soak < 1f) hit.ApplyModifier(soak);
                 float stance = ownerZdo.GetFloat("oathbound.hunter.rally", -1f);
                 var companion = __instance.GetComponent<HunterCompanion>();
