@@ -414,6 +414,7 @@ public sealed partial class Plugin : BaseUnityPlugin
                 return;
             }
             _bloodMoonRaidScan = Time.unscaledTime + 25f;
+            return;
         }
 
         var idle = anchors
