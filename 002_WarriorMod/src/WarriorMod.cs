@@ -442,7 +442,8 @@ namespace Warrior.Mod
                 var wear = p.GetComponent<WearNTear>();
                 if (wear == null) continue;
                 var hit = new HitData { m_point = p.transform.position };
-                hit.m_damage.m_damage = wear.m_health * s.StructureStormFraction;
+                var wearZdo = wear.GetComponent<ZNetView>()?.GetZDO();
+                hit.m_damage.m_damage = (wearZdo != null ? wearZdo.GetFloat(ZDOVars.s_health, wear.m_health) : wear.m_health) * s.StructureStormFraction;
                 hit.SetAttacker(attacker);
                 wear.Damage(hit);
             }
