@@ -29,9 +29,10 @@ public class Piece : MonoBehaviour
     }
 }
 
-/// <summary>A building part's health: hits lower it, and at zero the part is removed.</summary>
+/// <summary>A building part's health: hits lower what is left of it, kept on its ZDO, and at zero the part is removed.</summary>
 public class WearNTear : MonoBehaviour, IDestructible
 {
+    /// <summary>The part's full health.</summary>
     public float m_health = 100f;
 
     private ZNetView m_nview;
@@ -40,18 +41,19 @@ public class WearNTear : MonoBehaviour, IDestructible
 
     public void Damage(HitData hit)
     {
-        if (m_nview != null && !m_nview.IsValid()) return;
-        RPC_Damage(m_nview != null ? m_nview.GetZDO().GetOwner() : 0L, hit);
+        if (!m_nview.IsValid()) return;
+        RPC_Damage(m_nview.GetZDO().GetOwner(), hit);
     }
 
     [MethodImpl(MethodImplOptions.NoInlining)]
     public void RPC_Damage(long sender, HitData hit)
     {
-        if ((m_nview != null && !m_nview.IsOwner()) || m_health <= 0f) return;
+        if (!m_nview.IsOwner()) return;
+        float health = m_nview.GetZDO().GetFloat(ZDOVars.s_health, m_health);
         float damage = hit.GetTotalDamage();
-        if (damage <= 0f) return;
-        m_health -= damage;
-        if (m_health <= 0f) Removal.Remove(gameObject);
+        if (health <= 0f || damage <= 0f) return;
+        m_nview.GetZDO().Set(ZDOVars.s_health, health - damage);
+        if (health - damage <= 0f) Removal.Remove(gameObject);
     }
 }
 
