@@ -106,6 +106,20 @@ namespace Warrior.Tests
         }
 
         [Fact]
+        public void CommanderStrikesTakeAShareOfWhatIsLeftOfTheOutpost()
+        {
+            GameObject portal = StartSiege();
+            Player.m_baseHP = 10000f;
+            Player.UpdateFood(0f, true);
+            Player.SetHealth(10000f);
+            for (var i = 0; i < 600 && Siege(portal).Strikes < 2; i++) Seconds(1);
+            Seconds(10);
+            // A tier 0 strike takes 4% of the health left: 100 × 0.96 × 0.96.
+            Assert.Equal(2, Siege(portal).Strikes);
+            Assert.Equal(92.16f, portal.GetComponent<ZNetView>().GetZDO().GetFloat(ZDOVars.s_health, 100f), 2);
+        }
+
+        [Fact]
         public void BloodMoonNightAnnouncesSharpensEnemiesRefusesBedsAndRaidsTheOutpost()
         {
             GameObject portal = Portal();
