@@ -152,6 +152,29 @@ namespace Warrior.Tests
         }
 
         [Fact]
+        public void BloodMoonWaitsBeforeCallingAgainWhenItsRaidDoesNotStart()
+        {
+            // A lone workbench is an outpost, but with fewer than six pieces around it no siege starts there.
+            var bench = new GameObject("piece_workbench");
+            bench.transform.position = Player.transform.position + new Vector3(8f, 0f, 0f);
+            bench.AddComponent<ZNetView>().m_persistent = true;
+            bench.AddComponent<Piece>().SetCreator(1L);
+            bench.AddComponent<CraftingStation>();
+            Frames(250);
+            var log = new System.IO.StringWriter();
+            var console = System.Console.Out;
+            System.Console.SetOut(log);
+            try
+            {
+                ZNet.instance.SetNetTime(7.86 * EnvMan.instance.m_dayLengthSec);
+                Seconds(60);
+            }
+            finally { System.Console.SetOut(console); }
+            // One call, a check five seconds on, then 25 seconds before the next: two calls a minute, not twelve.
+            Assert.InRange(System.Text.RegularExpressions.Regex.Matches(log.ToString(), "blood moon called a siege").Count, 1, 2);
+        }
+
+        [Fact]
         public void WithSiegesAndBloodMoonOffTheGameKeepsItsEventsAndNights()
         {
             // The settings apply from the next world start on.
