@@ -112,7 +112,10 @@ namespace Warrior.Tests
             foreach (var c in Classes.All)
             {
                 foreach (var t in c.Talents)
+                {
                     Assert.True(t.Prerequisite == null || c.Find(t.Prerequisite) != null, $"{c.Id}:{t.Id}");
+                    Assert.True(t.Prerequisite == null ? t.Branch < 0 : t.Branch >= 0 && t.Branch < c.Branches.Count, $"{c.Id}:{t.Id}");
+                }
                 foreach (var spell in ClassMagic.Spells(c.Id).Where(s => !s.SummonCommand))
                 {
                     Assert.True(c.Find(spell.Id) != null, $"{c.Id}:{spell.Id}");
