@@ -38,20 +38,20 @@ namespace Warrior.Core
             for (var i = 0; i < nodes.Length; i++)
             {
                 var n = nodes[i];
-                // Node 0 is the root at tier -1. After it the nodes come in groups of four, one
-                // per branch 1 to 4. For example, i=6 gives tier 1 and branch 2.
-                var tier = i == 0 ? -1 : (i - 1) / 4;
-                var branch = i == 0 ? 0 : (i - 1) % 4 + 1;
+                // Node 0 is the root on branch -1. After it the nodes come in groups of four, one
+                // group per branch, tiers 1 to 4. For example, i=6 gives branch 1 and tier 2.
+                var branch = i == 0 ? -1 : (i - 1) / 4;
+                var tier = i == 0 ? 0 : (i - 1) % 4 + 1;
                 var forked = Array.Exists(lanes, l => l.Parent == n.Id);
                 // Each node's prerequisite is the node before it, except the first node of each
                 // group of four, which hangs off the root. The result is one chain from the root
                 // through all later nodes.
                 var t = new Talent(n.Id, n.Name, n.Description,
                     i == 0 ? null : (i - 1) % 4 == 0 ? nodes[0].Id : nodes[i - 1].Id,
-                    n.Icon, tier, branch,
+                    n.Icon, branch, tier,
                     n.Kind == Bonus.MaximumHealth ? n.Amount : 0f,
                     n.Kind == Bonus.MaximumStamina ? n.Amount : 0f,
-                    branch == 4 && !forked, forked, "", 0);
+                    tier == 4 && !forked, forked, "", 0);
                 table.Add(t);
                 // A duplicate trunk id overwrites the earlier byId entry, but both talents stay in
                 // the table.
