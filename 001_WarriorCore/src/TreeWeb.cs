@@ -44,8 +44,8 @@ namespace Warrior.Core
                 var tier = i == 0 ? 0 : (i - 1) % 4 + 1;
                 var forked = Array.Exists(lanes, l => l.Parent == n.Id);
                 // Each node's prerequisite is the node before it, except the first node of each
-                // group of four, which hangs off the root. The result is one chain from the root
-                // through all later nodes.
+                // group of four, which hangs off the root. The result is one chain per group of
+                // four, each starting at the root.
                 var t = new Talent(n.Id, n.Name, n.Description,
                     i == 0 ? null : (i - 1) % 4 == 0 ? nodes[0].Id : nodes[i - 1].Id,
                     n.Icon, branch, tier,
