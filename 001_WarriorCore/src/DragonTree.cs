@@ -9,7 +9,7 @@ namespace Warrior.Core;
 public static class DragonTree
 {
     /// <summary>
-    /// The whelp's base health at level 1, and also the base for pet percentages: (100 + 10) / 100
+    /// The whelp's base health at level 1. Pet percentages use a plain base of 100: (100 + 10) / 100
     /// is a 10% increase.
     /// </summary>
     public const float BaseHealth = 100f;
@@ -53,16 +53,16 @@ public static class DragonTree
     /// Level scaling times the talent percentage. At level 1 with Sworn to the Brood: 100 * (100 +
     /// 10) / 100 = 110. At level 11 with no talents: 130.
     /// </summary>
-    public static float Health(Progression s) => (BaseHealth + HealthPerLevel * (s.Level - 1)) * (BaseHealth + Value(s, Bonus.PetHealth)) / BaseHealth;
+    public static float Health(Progression s) => (BaseHealth + HealthPerLevel * (s.Level - 1)) * (100f + Value(s, Bonus.PetHealth)) / 100f;
     /// <summary>
-    /// BaseHealth serves only as the percentage base of 100. At level 1 with Frostbite and
+    /// The talent percentage is taken over a plain base of 100. At level 1 with Frostbite and
     /// Rime-Edged Teeth: 12 * 120 / 100 = 14.4.
     /// </summary>
-    public static float Damage(Progression s) => (BaseDamage + DamagePerLevel * (s.Level - 1)) * (BaseHealth + Value(s, Bonus.PetDamage)) / BaseHealth;
+    public static float Damage(Progression s) => (BaseDamage + DamagePerLevel * (s.Level - 1)) * (100f + Value(s, Bonus.PetDamage)) / 100f;
     /// <summary>
     /// PetStagger amounts are whole percentages, so Talons alone gives 1 + 5 / 100 = 1.05.
     /// </summary>
-    public static float Stagger(Progression s) => 1f + Value(s, Bonus.PetStagger) / BaseHealth;
+    public static float Stagger(Progression s) => 1f + Value(s, Bonus.PetStagger) / 100f;
 
     /// <summary>
     /// Pet bonuses use whole percentages (10f means 10%). Player bonuses such as Frost, Regen and
