@@ -12,9 +12,9 @@ public sealed class DragonBond
     public const int DeathCooldown = 180;
 
     /// <summary>
-    /// 180 * 5 / 3 = 300 seconds, the five minutes Broodmother's Refusal states.
+    /// 300 seconds, the five minutes Broodmother's Refusal states.
     /// </summary>
-    public const int RefusalCooldown = DeathCooldown * 5 / 3;
+    public const int RefusalCooldown = 300;
 
     /// <summary>
     /// Maps an effect key to the absolute time it is ready again, in the same units as now.
