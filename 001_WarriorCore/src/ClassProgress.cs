@@ -20,6 +20,6 @@ namespace Warrior.Core
         public int AvailablePoints => Level - 1 - Talents.Count;
         public int ExperienceIntoLevel => Experience - Progression.Threshold(Level);
         public int ExperienceForNextLevel
-            => Level == 80 ? 0 : Progression.CostForLevel(Level);
+            => Level == Progression.MaxLevel ? 0 : Progression.CostForLevel(Level);
     }
 }
