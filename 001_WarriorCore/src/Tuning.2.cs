@@ -113,7 +113,7 @@ namespace Warrior.Core
             if (FullClasses.TryGetValue(id, out Progression cached)) return cached;
             ClassDefinition def = Classes.Find(id) ?? throw new ArgumentException("Unknown class: " + id);
             Progression value = Progression.Decode("7|" + id + "|" + id + ":" +
-                161950.ToString(CultureInfo.InvariantCulture) + ":" +
+                Progression.MaxExperience.ToString(CultureInfo.InvariantCulture) + ":" +
                 string.Join(",", def.Talents.Select(t => t.Id)));
             FullClasses.Add(id, value);
             return value;
