@@ -45,7 +45,7 @@ public static class DefenseTree
     {
         // Rank is clamped to 0..4 and level to 1..80 before scaling.
         int clampedRank = Math.Clamp(rank, 0, NodeCount);
-        int clampedLevel = Math.Clamp(level, 1, 80);
+        int clampedLevel = Math.Clamp(level, 1, Progression.MaxLevel);
         // Runs linearly from 0.5 at level 1 to 1 at level 80; at level 40 it is 0.5+0.5*39/79 ≈
         // 0.747.
         float levelFactor = 0.5f + 0.5f * (clampedLevel - 1) / 79;
@@ -79,7 +79,7 @@ public static class DefenseTree
     /// Names and icons are built at the default level 80, so a talent's stored text shows the
     /// full-level pool.
     /// </summary>
-    private static (string Name, string Help, string Icon) Describe(string id, int rank, int level = 80)
+    private static (string Name, string Help, string Icon) Describe(string id, int rank, int level = Progression.MaxLevel)
     {
         // Rank 1 gets no numeral, and ranks 2 to 4 index into the table.
         string roman = rank == 1 ? "" : " " + (new[] { "", "", "II", "III", "IV" })[rank];
