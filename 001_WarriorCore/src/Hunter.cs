@@ -180,8 +180,8 @@ public static class HunterTree
     /// initialisation, so All must be set before these fields; moving them above All would let
     /// Total read a null array.
     /// </summary>
-    public static readonly float MaxHealth = (BaseHealth + HealthPerLevel * (80 - 1)) * (100f + Total(Bonus.PetHealth)) / 100f;
-    public static readonly float MaxDamage = (BaseDamage + DamagePerLevel * (80 - 1)) * (100f + Total(Bonus.PetDamage)) / 100f;
+    public static readonly float MaxHealth = (BaseHealth + HealthPerLevel * (Progression.MaxLevel - 1)) * (100f + Total(Bonus.PetHealth)) / 100f;
+    public static readonly float MaxDamage = (BaseDamage + DamagePerLevel * (Progression.MaxLevel - 1)) * (100f + Total(Bonus.PetDamage)) / 100f;
     public static readonly float MaxStagger = 1f + Total(Bonus.PetStagger) / 100f;
 }
 
