@@ -127,8 +127,8 @@ namespace Warrior.Core
                 // Legacy talents are checked against the old warrior tree but not kept; the record
                 // loads with its experience only, and TalentsRefunded reports that points were
                 // returned.
-                var hust = ReadClass("warrior", p[2], p[3], true);
-                progression._classes.Add("huscarl", hust);
+                var huscarl = ReadClass("warrior", p[2], p[3], true);
+                progression._classes.Add("huscarl", huscarl);
                 progression.ClassId = "huscarl"; progression.WarriorMigrated = true; progression.TalentsRefunded = true; return progression;
             }
             if (p.Length != 3 || (p[0] != "3" && p[0] != "4" && p[0] != "5" && p[0] != "6" && p[0] != "7")) throw new FormatException("Unsupported progression save version.");
