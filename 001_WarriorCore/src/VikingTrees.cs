@@ -400,13 +400,13 @@ public static class VikingTrees
             var tier = i == 0 ? 0 : (i - 1) % 4 + 1;
             // This flag is true when at least one fork hangs off this node. It is passed as the
             // last Talent argument, and it also stops the node from being marked as a branch end.
-            var emptyFork = Array.Exists(forks, fork => fork.Parent == node.Id);
+            var forked = Array.Exists(forks, fork => fork.Parent == node.Id);
             // Maximum health and maximum stamina are the only bonuses copied onto Talent. Every
             // other bonus kind is read only through Value.
             var talent = new Talent(node.Id, node.Name, node.Text, parent, node.Icon, branch, tier,
                 node.Bonus == Bonus.MaximumHealth ? node.Amount : 0,
                 node.Bonus == Bonus.MaximumStamina ? node.Amount : 0,
-                tier == 4 && !emptyFork, emptyFork);
+                tier == 4 && !forked, forked);
             talents.Add(talent);
             byId[node.Id] = talent;
         }
