@@ -140,9 +140,9 @@ public sealed class ConfigurationLayout
         {
             // At this point every class section has the form "Class - <name> - <kind>", so "Class
             // - Mage - Spells" splits into owner "Mage" and subsection "Spells".
-            string className = originalSection[(originalSection.IndexOf(" - ") + 3)..];
-            int kindSeparator = className.IndexOf(" - ", StringComparison.Ordinal);
-            string owningClassName = className[..kindSeparator], subsection = className[(kindSeparator + 3)..];
+            string classAndKind = originalSection[(originalSection.IndexOf(" - ") + 3)..];
+            int kindSeparator = classAndKind.IndexOf(" - ", StringComparison.Ordinal);
+            string owningClassName = classAndKind[..kindSeparator], subsection = classAndKind[(kindSeparator + 3)..];
             // Only resources, spells and the four companion health/damage stats stay in the
             // class's main tuning section. Everything else under a class moves to Extras.
             bool operational = category is "Resources" or "Spells" ||
