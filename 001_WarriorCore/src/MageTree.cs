@@ -204,7 +204,7 @@ public static class MageTree
 
     /// <summary>
     /// This is the ceiling if every Eitr node were learned, not what a given player has. The trunk
-    /// alone contributes 20+5+5+5+10+10+10+10 = 70. Being last in the type, it sees All already
+    /// alone contributes 20+5+5+5+10+10+10+10 = 75. Being last in the type, it sees All already
     /// built.
     /// </summary>
     public static readonly float MaxEitr = All.Where(n => n.Kind == Bonus.Eitr).Sum(n => n.Amount);
