@@ -56,7 +56,7 @@ namespace Warrior.Core
             MercyStamina = s.Has("v_chos_fallen") ? 10 : 0;
             MercyAllies = s.Has("v_reach_hands") ? 3 : 1;
             SpearCooldown = s.Has("v_flight_swift") ? 9 : 12;
-            // The only value that goes down with a talent: 25, or 20 with v_ret_grip.
+            // The only value a talent subtracts from: 25, or 20 with v_ret_grip.
             SpearStamina = 25 - (s.Has("v_ret_grip") ? 5 : 0);
             SpearSpeed = s.Has("v_flight_steady") ? 40 : 30;
             SpearTtl = s.Has("v_flight_steady") ? 6 : 4;
