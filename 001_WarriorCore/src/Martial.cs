@@ -162,7 +162,7 @@ namespace Warrior.Core
             bool highlander = progression.ClassId == "highlander" && progression.Has("hl_crv_scar");
             bool breaker = progression.ClassId == "breaker" && progression.Has("bk_imv_scar");
             if (!berserker && !highlander && !breaker) return 0f;
-            // Clamping first keeps out-of-range health inside one to six: a fraction of .35 gives
+            // Clamping first keeps out-of-range health inside zero to six: a fraction of .35 gives
             // missing .65, floor 6.5 = 6; a fraction above 1 gives 0 and one below 0 caps at 6.
             float missing = 1f - Math.Max(0f, Math.Min(1f, healthFraction));
             return Math.Min(6f, (float)Math.Floor(missing * 10f));
