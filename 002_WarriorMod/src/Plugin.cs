@@ -433,7 +433,7 @@ namespace Warrior.Mod
         {
             get
             {
-                return _warcryShock is { Ready: true } ? _warcryShock : _warcryShock = new Vfx(ImpactGlowSeconds, "fx_eikthyr_stomp");
+                return _warcryShock is { Ready: true } ? _warcryShock : _warcryShock = new Vfx(0.45f, "fx_eikthyr_stomp");
             }
         }
 
@@ -529,7 +529,7 @@ namespace Warrior.Mod
         {
             get
             {
-                return _sunderDebris is { Ready: true } ? _sunderDebris : _sunderDebris = new Vfx(FlightGlowIntensity, "fx_Abomination_attack1");
+                return _sunderDebris is { Ready: true } ? _sunderDebris : _sunderDebris = new Vfx(1.1f, "fx_Abomination_attack1");
             }
         }
 
@@ -569,7 +569,7 @@ namespace Warrior.Mod
         {
             get
             {
-                return _dragonCallVfx is { Ready: true } ? _dragonCallVfx : _dragonCallVfx = new Vfx(FlightGlowIntensity, "fx_summon_spirit_spawn");
+                return _dragonCallVfx is { Ready: true } ? _dragonCallVfx : _dragonCallVfx = new Vfx(1.1f, "fx_summon_spirit_spawn");
             }
         }
 
