@@ -768,7 +768,7 @@ namespace Warrior.Mod
                 case VfxKind.Vanish:
                     VanishRing.Play(position + Vector3.up * 0.05f, heading, effectOwner);
                     VanishPuff.Play(position, heading, effectOwner);
-                    HoldGlow(effectOwner, position, 0.5f, 7f, HandGlowSeconds, RogueGlow, 0.4f);
+                    HoldGlow(effectOwner, position, 0.5f, 7f, 1.2f, RogueGlow, 0.4f);
                     break;
                 case VfxKind.Focus:
                     FocusRing.Play(position + Vector3.up * 0.05f, heading, effectOwner);
@@ -848,11 +848,11 @@ namespace Warrior.Mod
 
                 case VfxKind.HunterCall:
                     HunterCall.Play(position, heading, effectOwner);
-                    GlowAt(position + Vector3.up * 0.5f, HandGlowSeconds, 7f, 1.6f, HunterGlow, 0.9f);
+                    GlowAt(position + Vector3.up * 0.5f, 1.2f, 7f, 1.6f, HunterGlow, 0.9f);
                     break;
                 case VfxKind.HunterMend:
                     HunterMend.Play(position, Quaternion.identity, effectOwner);
-                    GlowAt(position + Vector3.up * 0.5f, 2f, 5f, HandGlowSeconds, HunterGlow, 1.4f);
+                    GlowAt(position + Vector3.up * 0.5f, 2f, 5f, 1.2f, HunterGlow, 1.4f);
                     break;
             }
         }
