@@ -490,10 +490,10 @@ public sealed partial class Plugin : BaseUnityPlugin
         tinted.m_fogColorNight = Blend(tinted.m_fogColorNight, new Color(0.3f, 0.03f, 0.04f), 0.85f);
         tinted.m_fogColorSunNight = Blend(tinted.m_fogColorSunNight, new Color(0.65f, 0.06f, 0.06f), 0.85f);
         tinted.m_sunColorNight = Blend(tinted.m_sunColorNight, new Color(0.75f, 0.08f, 0.08f), 0.9f);
-        // Night light is first raised to at least GatherSkill, then clamped between 0 and
-        // FlightGlowIntensity. For example, 0.2 × 2.5 gives 0.5, before that floor and clamp are
+        // Night light is first raised to at least 0.25, then clamped between 0 and
+        // 1.1. For example, 0.2 × 2.5 gives 0.5, before that floor and clamp are
         // applied.
-        tinted.m_lightIntensityNight = Mathf.Clamp(Mathf.Max(tinted.m_lightIntensityNight * 2.5f, GatherSkill), 0f, FlightGlowIntensity);
+        tinted.m_lightIntensityNight = Mathf.Clamp(Mathf.Max(tinted.m_lightIntensityNight * 2.5f, 0.25f), 0f, 1.1f);
         // Fog is 40% thicker but capped: 0.03 becomes 0.042, while 0.04 would give 0.056 and stops
         // at 0.05.
         tinted.m_fogDensityNight = Mathf.Min(tinted.m_fogDensityNight * 1.4f, 0.05f);
