@@ -97,7 +97,7 @@ public sealed partial class Plugin : BaseUnityPlugin
                 Target = target,
                 Item = item,
                 Amount = amount,
-                Deadline = Time.unscaledTime + 2f
+                Deadline = Time.unscaledTime + VfxBeatTtl
             });
             ApplyPendingVfx();
         }
@@ -113,12 +113,12 @@ public sealed partial class Plugin : BaseUnityPlugin
     private bool SpendVfxBudget(long sender)
     {
         if (!_vfxSpend.TryGetValue(sender, out var spend))
-            _vfxSpend[sender] = spend = new VfxSpend { Window = Time.unscaledTime + 5f };
+            _vfxSpend[sender] = spend = new VfxSpend { Window = Time.unscaledTime + VfxWindow };
         // The window is checked lazily when a beat arrives, not on a timer. A peer that goes quiet
         // and comes back later starts with a fresh count.
         if (Time.unscaledTime > spend.Window)
         {
-            spend.Window = Time.unscaledTime + 5f;
+            spend.Window = Time.unscaledTime + VfxWindow;
             spend.Count = 0;
         }
         // Once the count passes VfxBudget inside the current five-second window, every further
@@ -174,7 +174,7 @@ public sealed partial class Plugin : BaseUnityPlugin
         var instance = ZNetScene.instance == null ? null : ZNetScene.instance.FindInstance(target);
         if (instance == null) return;
         Sparkle(instance.transform, arrow ? 0.5f : 0.7f);
-        GlowOn(instance.transform, arrow ? 3f : 4f, arrow ? 6f : 8f, arrow ? 0.7f : FlightGlowIntensity,
+        GlowOn(instance.transform, arrow ? 3f : 4f, arrow ? 6f : FlightGlowRange, arrow ? 0.7f : FlightGlowIntensity,
             arrow ? RangerGlow : SpearGlowColor, arrow ? 1.5f : 2f);
     }
 
