@@ -73,7 +73,7 @@ public sealed partial class Plugin
             _hunterBiteUntil = Time.unscaledTime + 6f;
         long now = HunterNow;
         if (tune.RendHunts && Bleeding(target, "h_rend"))
-            DealBonusHit(_player, target, damage * GatherSkill,
+            DealBonusHit(_player, target, damage * 0.25f,
                 true, false, false, false, false);
         // An ordered bite with the wounds talent starts a bleed even when the rend cooldown has
         // not passed.
