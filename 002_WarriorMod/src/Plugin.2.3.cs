@@ -484,11 +484,11 @@ namespace Warrior.Mod
             // The grip is spent by the throw: the conjured spear leaves the hand.
             ReleaseConjuredSpear();
             ValkyrieTuning tune = VikingCombat.ValkTuning(_state);
-            Vector3 origin = player.GetCenterPoint() + Vector3.up * GatherSkill;
+            Vector3 origin = player.GetCenterPoint() + Vector3.up * 0.25f;
             Vector3 direction = player.GetAimDir(origin).normalized;
             // The spawn point is pushed ahead along the aim so that the spear starts clear of the
             // player's body.
-            origin = origin + direction * ImpactGlowSeconds;
+            origin = origin + direction * 0.45f;
 
             // The probe's secondary attack supplies the projectile and the trigger effect.
             Attack attack = item.m_shared.m_secondaryAttack;
@@ -535,7 +535,7 @@ namespace Warrior.Mod
         /// Skill adds up to 50%: at full skill the damage is 1.5 times the base.
         /// </summary>
         private float SkillScaled(Player player, ClassSpell spell, Skills.SkillType skill) { return ClassMagic.Damage(_state, spell) * (1f + 0.5f * player.GetSkillFactor(skill)); }
-        private static HitData SpearHit(Player player, float damage) { HitData hit = new() { m_skill = Skills.SkillType.Spears, m_skillLevel = player.GetSkillLevel(Skills.SkillType.Spears), m_skillRaiseAmount = GatherSkill, m_itemLevel = 1, m_ranged = true, m_blockable = true, m_dodgeable = true, m_pushForce = 20f, m_backstabBonus = 1f, m_hitType = HitData.HitType.PlayerHit }; hit.m_damage.m_pierce = damage; hit.SetAttacker(player); return hit; }
+        private static HitData SpearHit(Player player, float damage) { HitData hit = new() { m_skill = Skills.SkillType.Spears, m_skillLevel = player.GetSkillLevel(Skills.SkillType.Spears), m_skillRaiseAmount = 0.25f, m_itemLevel = 1, m_ranged = true, m_blockable = true, m_dodgeable = true, m_pushForce = 20f, m_backstabBonus = 1f, m_hitType = HitData.HitType.PlayerHit }; hit.m_damage.m_pierce = damage; hit.SetAttacker(player); return hit; }
 
         private void ReleaseInstant(Player player, ClassSpell spell)
         {
@@ -605,7 +605,7 @@ namespace Warrior.Mod
         {
             _martial.BeginVanish(Time.unscaledTime, ClassMagic.Duration(_state, spell), ClassMagic.Openings(_state));
             // Vanish also breaks off enemy contact.
-            BreakContact(player, ClassAccessGraceSeconds, null);
+            BreakContact(player, 30f, null);
         }
     }
 }
