@@ -60,7 +60,7 @@ namespace Warrior.Mod
                 visual.transform.localPosition += offset.localPosition;
                 visual.transform.localRotation *= offset.localRotation;
             }
-            GlowOn(visual.transform, HandGlowSeconds, 6f, 1f, SpearGlowColor, -1f);
+            GlowOn(visual.transform, HandGlowSeconds, HandGlowRange, HandGlowIntensity, SpearGlowColor, -1f);
             Sparkle(visual.transform, 0.5f);
             return visual;
         }
@@ -126,7 +126,7 @@ namespace Warrior.Mod
         private void DressSpear(GameObject instance, float seconds)
         {
             Sparkle(instance.transform, 0.7f);
-            GlowOn(instance.transform, seconds, 8f, FlightGlowIntensity,
+            GlowOn(instance.transform, seconds, FlightGlowRange, FlightGlowIntensity,
                 SpearGlowColor, -1f);
             BroadcastVfx(VfxKind.SpearFlight, instance.transform.position,
                 instance.transform.forward, NetworkId(instance), "", 0);
