@@ -136,7 +136,7 @@ namespace Warrior.Mod {
             PaintClassRows(); }
         private void PaintClassRows() {
             // The first visible index comes from the scroll offset. For example, an offset of 200
-            // with 64-high rows gives index 3, and row i then shows match first + i.
+            // with rows 72 apart gives index 2, and row i then shows match first + i.
             if (_classContent == null) return; int first = Mathf.Max(0, Mathf.FloorToInt(_classContent.anchoredPosition.y / ClassRowHeight));
             // Rows past the end are hidden and lose their definition, so clicking one previews
             // nothing.
