@@ -330,7 +330,7 @@ namespace Warrior.Mod
             pulse.Configure(duration, actor, null, false, tint, null);
             var feet = actor != null ? actor.transform.position : position - Vector3.up;
             // Ground effects play at the defender's feet, the others where the hit landed.
-            void Dv(string prefab, float scale, bool grounded) =>
+            void NativeArt(string prefab, float scale, bool grounded) =>
                 DefenseNativeArt(root, EffectPrefab(prefab), grounded ? feet : position, scale, tint);
             if (id == "mage" || id == "warlock")
             {
@@ -351,33 +351,33 @@ namespace Warrior.Mod
             }
             else if (id == "rogue" || id == "ranger")
             {
-                Dv("fx_perfectdodge", ready ? 0.55f : 0.40f, true);
-                if (id == "rogue") Dv("vfx_spawn_small", 0.20f, false);
+                NativeArt("fx_perfectdodge", ready ? 0.55f : 0.40f, true);
+                if (id == "rogue") NativeArt("vfx_spawn_small", 0.20f, false);
             }
             else if (id == "monk")
             {
-                Dv("fx_perfectdodge", 0.50f, true);
-                Dv(ready ? "vfx_lootspawn" : "vfx_perfectblock", ready ? 0.25f : 0.45f, false);
+                NativeArt("fx_perfectdodge", 0.50f, true);
+                NativeArt(ready ? "vfx_lootspawn" : "vfx_perfectblock", ready ? 0.25f : 0.45f, false);
             }
             else if (id == "valkyrie")
             {
-                Dv("fx_perfectdodge", 0.55f, true);
-                Dv("vfx_HitSparks", 0.40f, false);
+                NativeArt("fx_perfectdodge", 0.55f, true);
+                NativeArt("vfx_HitSparks", 0.40f, false);
             }
             else if (id == "breaker")
             {
-                Dv("fx_Abomination_attack1", 0.22f, true);
-                Dv(ready ? "vfx_perfectblock" : "vfx_HitSparks", ready ? 0.35f : 0.45f, false);
+                NativeArt("fx_Abomination_attack1", 0.22f, true);
+                NativeArt(ready ? "vfx_perfectblock" : "vfx_HitSparks", ready ? 0.35f : 0.45f, false);
             }
             else if (id == "dragonsworn")
             {
-                Dv("vfx_perfectblock", 0.50f, false);
-                Dv("vfx_HitSparks", 0.40f, false);
+                NativeArt("vfx_perfectblock", 0.50f, false);
+                NativeArt("vfx_HitSparks", 0.40f, false);
             }
             else if (id == "hunter")
-                Dv("vfx_perfectblock", 0.45f, false);
+                NativeArt("vfx_perfectblock", 0.45f, false);
             else
-                Dv(ready ? "vfx_perfectblock" : "vfx_HitSparks", ready ? 0.50f : broken ? 0.75f : 0.45f, false);
+                NativeArt(ready ? "vfx_perfectblock" : "vfx_HitSparks", ready ? 0.50f : broken ? 0.75f : 0.45f, false);
             GlowOn(root.transform, duration, 3, ready ? 0.45f : 0.70f, tint, duration);
             var monster = !target.IsNone() ? ZNetScene.instance?.FindInstance(target)?.GetComponent<Character>() : null;
             // The link is drawn only for hunter and dragonsworn, and only when both ends exist
