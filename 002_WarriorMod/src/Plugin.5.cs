@@ -84,7 +84,7 @@ namespace Warrior.Mod
         private Character DragonTarget(Player player, float range)
         {
             int mask = LayerMask.GetMask("character", "character_net", "character_ghost", "character_noenv", "hitbox", "Default", "static_solid", "piece", "terrain");
-            Vector3 origin = player.GetCenterPoint() + Vector3.up * GatherSkill;
+            Vector3 origin = player.GetCenterPoint() + Vector3.up * 0.25f;
             RaycastHit[] hits = Physics.RaycastAll(origin, player.GetAimDir(origin), range, mask, QueryTriggerInteraction.Ignore);
             foreach (RaycastHit hit in hits.OrderBy(h => h.distance))
             {
@@ -457,7 +457,7 @@ namespace Warrior.Mod
         private Character HunterTarget(Player player, float range)
         {
             int mask = LayerMask.GetMask("character", "character_net", "character_ghost", "character_noenv", "hitbox", "Default", "static_solid", "piece", "terrain");
-            Vector3 origin = player.GetCenterPoint() + Vector3.up * GatherSkill;
+            Vector3 origin = player.GetCenterPoint() + Vector3.up * 0.25f;
             RaycastHit[] hits = Physics.RaycastAll(origin, player.GetAimDir(origin), range, mask, QueryTriggerInteraction.Ignore);
             foreach (RaycastHit hit in hits.OrderBy(h => h.distance))
             {
