@@ -144,7 +144,7 @@ namespace Warrior.Mod
                 if (damage < 0f) { if (_state.Has("dg_iron_last") && _dragon.Trigger("refusal", DragonNow, 300)) { Notify("Your whelp refuses to fall."); SaveDragon(); } return; }
                 DragonFell(); return;
             }
-            Character whelp = ZNetScene.instance.FindInstance(targetId)?.GetComponent<Character>(); Character living = CurrentDragonPet(); DragonTuning t = new DragonTuning(_state);
+            Character target = ZNetScene.instance.FindInstance(targetId)?.GetComponent<Character>(); Character living = CurrentDragonPet(); DragonTuning t = new DragonTuning(_state);
             // A hit counts as the committed stoop only if it lands on the stored quarry within its
             // 4-second window; only that hit triggers breath, downdraft, dive healing and the
             // roar.
@@ -152,7 +152,7 @@ namespace Warrior.Mod
             // Reports are accepted only from the peer that owns the struck character's ZDO, with
             // finite damage in (0, 800] against an enemy within 16 m of the living whelp; anything
             // else is dropped before any cooldown is spent.
-            if (!CanProgress || _state.ClassId != "dragonsworn" || living == null || whelp == null || whelp.GetComponent<ZNetView>().GetZDO().GetOwner() != sender || float.IsNaN(damage) || float.IsInfinity(damage) || damage <= 0f || damage > 800f || !EnemyHit(_player, whelp) || Vector3.Distance(living.transform.position, whelp.transform.position) > 16f) return;
+            if (!CanProgress || _state.ClassId != "dragonsworn" || living == null || target == null || target.GetComponent<ZNetView>().GetZDO().GetOwner() != sender || float.IsNaN(damage) || float.IsInfinity(damage) || damage <= 0f || damage > 800f || !EnemyHit(_player, target) || Vector3.Distance(living.transform.position, target.transform.position) > 16f) return;
             // Ordinary hits need the owner within StrikeRange of the whelp, but a committed stoop
             // is honoured at any distance, since the dive may carry the whelp far ahead.
             if (!committed && Vector3.Distance(_player.transform.position, living.transform.position) > t.StrikeRange) return;
@@ -161,14 +161,14 @@ namespace Warrior.Mod
             if (committed) _dragonQuarry = ZDOID.None;
             if (_state.Has("dg_mark")) { _dragonMark = targetId; _dragonMarkUntil = UnityEngine.Time.unscaledTime + t.MarkWindow; }
             long now = DragonNow;
-            if (_state.Has("dg_hoar") && _dragon.Trigger("rime", now, (int)t.RimeCooldown)) RimeEnemy(whelp, t);
+            if (_state.Has("dg_hoar") && _dragon.Trigger("rime", now, (int)t.RimeCooldown)) RimeEnemy(target, t);
             if (_state.Has("dg_kin_bond") && _dragon.Trigger("tithe", now, (int)t.TitheCooldown)) { _player.Heal(t.TitheHealth, false); _player.AddStamina(t.TitheStamina); }
             if (committed)
             {
-                DragonBreath(_player, living, whelp, damage, t);
+                DragonBreath(_player, living, target, damage, t);
                 DragonDowndraft(_player, living, t);
                 if (t.DiveHeals) _player.Heal(damage * 0.10f, false);
-                if (t.DiveRoars) BreakContact(_player, 10f, whelp.GetCenterPoint());
+                if (t.DiveRoars) BreakContact(_player, 10f, target.GetCenterPoint());
             }
             SaveDragon();
         }
