@@ -289,7 +289,7 @@ namespace Warrior.Mod
                 if (enemy && Instance._combat.IsCritical(state, Time.unscaledTime, UnityEngine.Random.value))
                 { hitData.m_damage.Modify(1.5f); Instance.CriticalNotice(); }
                 if (enemy && riposte && !target.IsDodgeInvincible())
-                    Instance.BeginBleed(target, hitData.GetTotalDamage(), "riposte", ClassAccessGraceSeconds, 3);
+                    Instance.BeginBleed(target, hitData.GetTotalDamage(), "riposte", 30f, 3);
                 if (state.Has("leverage")) hitData.m_staggerMultiplier *= Plugin.FlightGlowIntensity;
             }
         }
