@@ -290,7 +290,7 @@ namespace Warrior.Mod
                 { hitData.m_damage.Modify(1.5f); Instance.CriticalNotice(); }
                 if (enemy && riposte && !target.IsDodgeInvincible())
                     Instance.BeginBleed(target, hitData.GetTotalDamage(), "riposte", 30f, 3);
-                if (state.Has("leverage")) hitData.m_staggerMultiplier *= Plugin.FlightGlowIntensity;
+                if (state.Has("leverage")) hitData.m_staggerMultiplier *= 1.1f;
             }
         }
         [HarmonyPatch(typeof(SEMan), nameof(SEMan.ModifyRunStaminaDrain))]
