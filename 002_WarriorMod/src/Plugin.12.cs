@@ -224,7 +224,7 @@ namespace Warrior.Mod
             }
             // Damage grows 5% per living summon and with blood magic skill: with 2 summons, damage
             // is multiplied by 1.10 before the skill factor.
-            var damage = ClassMagic.Damage(this._state, spell) * (1 + 0.05f * BloodSummons(player)) * (1 + GatherSkill * blood / 100f);
+            var damage = ClassMagic.Damage(this._state, spell) * (1 + 0.05f * BloodSummons(player)) * (1 + 0.25f * blood / 100f);
             var cap = tune.SiphonCap;
             // The thirst doubling only applies below half health and to a finite cap; an uncapped
             // siphon stays uncapped rather than overflowing.
