@@ -412,7 +412,7 @@ public sealed partial class Plugin : BaseUnityPlugin
         // The server checks at most every 2s. That interval is why the count of 30 failures is
         // reported as about 60s.
         if (Time.unscaledTime < _stoneTickAt) return;
-        _stoneTickAt = Time.unscaledTime + 2f;
+        _stoneTickAt = Time.unscaledTime + StoneTickSeconds;
 
         if (OathstonePrefab.AuthorityStoneExists())
         {
@@ -440,7 +440,7 @@ public sealed partial class Plugin : BaseUnityPlugin
             }
             else if (_stoneAuthorityFailures == 30)
             {
-                Logger.LogWarning("Oathstone: the networked stone still cannot be placed after " + (int)(_stoneAuthorityFailures * 2f) + "s: " + exception.Message);
+                Logger.LogWarning("Oathstone: the networked stone still cannot be placed after " + (int)(_stoneAuthorityFailures * StoneTickSeconds) + "s: " + exception.Message);
             }
         }
     }
@@ -459,7 +459,7 @@ public sealed partial class Plugin : BaseUnityPlugin
         if (_stoneFallbackAt <= 0f) _stoneFallbackAt = Time.unscaledTime + 15f;
         if (Time.unscaledTime < _stoneFallbackAt) return;
         if (Time.unscaledTime < _stoneTickAt) return;
-        _stoneTickAt = Time.unscaledTime + 2f;
+        _stoneTickAt = Time.unscaledTime + StoneTickSeconds;
         if (!OathstoneSite.TryAnchor(out Vector3 spot, out Quaternion rotation, out Transform anchor)) return;
         // With no anchor, a bare object becomes the parent of the local copy.
         if (anchor == null) anchor = new GameObject("WarriorOathstoneSite").transform;
