@@ -456,7 +456,7 @@ public sealed partial class Plugin : BaseUnityPlugin
         if (_localFallback != null || OathstoneSite.FindNetworked() != null) return;
         // The client waits 15s from its first check before building a local stone. The 2s throttle
         // then also applies to retries.
-        if (_stoneFallbackAt <= 0f) _stoneFallbackAt = Time.unscaledTime + 15f;
+        if (_stoneFallbackAt <= 0f) _stoneFallbackAt = Time.unscaledTime + OathstoneSite.FallbackDelaySeconds;
         if (Time.unscaledTime < _stoneFallbackAt) return;
         if (Time.unscaledTime < _stoneTickAt) return;
         _stoneTickAt = Time.unscaledTime + StoneTickSeconds;
@@ -467,7 +467,7 @@ public sealed partial class Plugin : BaseUnityPlugin
         {
             _localFallback = OathstonePrefab.BuildLocal(anchor, spot, rotation).GetComponent<Oathstone>();
             _stoneFallbackFailures = 0;
-            Logger.LogWarning("Oathstone: the networked stone had not arrived after " + 15 + "s, so this client built a local copy at " + _localFallback.transform.position + ". It is retired automatically if the networked stone arrives.");
+            Logger.LogWarning("Oathstone: the networked stone had not arrived after " + OathstoneSite.FallbackDelaySeconds + "s, so this client built a local copy at " + _localFallback.transform.position + ". It is retired automatically if the networked stone arrives.");
         }
         catch (Exception exception)
         {
