@@ -388,7 +388,7 @@ public sealed partial class Plugin : BaseUnityPlugin
         // -1 forces the progress HUD to redraw with the stalled hint.
         _progressHudXp = -1;
         Logger.LogWarning("Oathbound class access was never granted on this client after "
-            + 30 + "s. The server delivered no class-access setting, so"
+            + ClassAccessGraceSeconds + "s. The server delivered no class-access setting, so"
             + " neither the Oathstone nor the Classes button can be created here. Check that the"
             + " server runs the same Oathbound build and that this client's log shows a verified"
             + " handshake.");
