@@ -438,7 +438,7 @@ public sealed partial class Plugin : BaseUnityPlugin
                 _stoneAuthorityReported = true;
                 Logger.LogInfo("Oathstone: waiting to place the networked stone: " + exception.Message);
             }
-            else if (_stoneAuthorityFailures == 30)
+            else if (_stoneAuthorityFailures == OathstoneSite.PlacementAttempts)
             {
                 Logger.LogWarning("Oathstone: the networked stone still cannot be placed after " + (int)(_stoneAuthorityFailures * StoneTickSeconds) + "s: " + exception.Message);
             }
@@ -473,7 +473,7 @@ public sealed partial class Plugin : BaseUnityPlugin
         {
             _stoneFallbackFailures++;
             if (_stoneFallbackFailures == 1) Logger.LogInfo("Oathstone: waiting to place the local copy: " + exception.Message);
-            else if (_stoneFallbackFailures == 30)
+            else if (_stoneFallbackFailures == OathstoneSite.PlacementAttempts)
             {
                 StoneError(exception);
             }
