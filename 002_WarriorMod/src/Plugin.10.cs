@@ -60,8 +60,8 @@ public sealed partial class Plugin
             enemy.Damage(hit);
             StrikeSpark(player, enemy);
             struck++;
-            // Bleed uses the same damage as the slash hit, under the key b_whirl_blood, with 12f
-            // and 3 passed as the tick arguments.
+            // Bleed uses the same damage as the slash hit, under the key b_whirl_blood, capped at
+            // 12 and over 3 ticks.
             if (drawsBlood) BeginBleed(enemy, damage, "b_whirl_blood", 12f, 3);
         }
         if (struck > 0) player.RaiseSkill(Skills.SkillType.Axes, 0.5f);
