@@ -227,12 +227,12 @@ public sealed partial class Plugin
     private void BreakContact(Player player, float range, Vector3? centre = null)
     {
         Vector3 origin = centre ?? player.GetCenterPoint();
-        float radius = range * range;
+        float sqrRange = range * range;
         foreach (Character enemy in Character.GetAllCharacters().ToArray())
         {
             if (enemy == null || enemy.GetHealth() <= 0f) continue;
             if (!EnemyHit(player, enemy)) continue;
-            if ((enemy.GetCenterPoint() - origin).sqrMagnitude > radius) continue;
+            if ((enemy.GetCenterPoint() - origin).sqrMagnitude > sqrRange) continue;
             BaseAI ai = enemy.GetBaseAI();
             if (ai == null) continue;
             try
