@@ -106,10 +106,10 @@ public sealed partial class Plugin
         };
         // The threshold is a fraction of max health, applied after the low-health doubling.
         bool finisher = _state.Has("hl_hds_low");
-        float terms = finisher ? 0.25f : 0.15f;
+        float threshold = finisher ? 0.25f : 0.15f;
         float survives = target.GetHealth() - damage;
         if (!target.IsBoss() && survives > 0f
-            && survives < target.GetMaxHealth() * terms)
+            && survives < target.GetMaxHealth() * threshold)
         {
             damage = target.GetHealth() + 1f;
         }
