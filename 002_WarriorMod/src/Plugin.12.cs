@@ -183,9 +183,9 @@ namespace Warrior.Mod
                     if (who == null || who.IsDead() || who != player && !(pact && (who.IsPlayer() || who.IsTamed()) && !BaseAI.IsEnemy(player, who)) || Vector3.Distance(player.GetCenterPoint(), who.GetCenterPoint()) > pactRange || !(pact && tune.PactUnbroken) && !ClearPath(player.GetCenterPoint(), who) || who.GetSEMan().GetStatusEffects().Any(e => e is SE_Shield)) continue;
                     // Any existing blood ward, mending or not, is removed first so a target never
                     // carries two ward variants at once.
-                    foreach (var bearer in who.GetSEMan().GetStatusEffects().Where(e => e is BloodWard).ToArray())
+                    foreach (var ward in who.GetSEMan().GetStatusEffects().Where(e => e is BloodWard).ToArray())
                     {
-                        who.GetSEMan().RemoveStatusEffect(bearer, true);
+                        who.GetSEMan().RemoveStatusEffect(ward, true);
                     }
                     who.GetSEMan().AddStatusEffect(wardId, true, (int)tune.WardSeconds, warded);
                     if (pact && tune.PactHeals) who.Heal(10f, false);
