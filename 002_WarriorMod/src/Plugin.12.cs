@@ -374,9 +374,9 @@ namespace Warrior.Mod
         {
             if (spell.ClassId != "warlock") return ClassMagic.Offering(spell, player.GetHealth());
             var tune = new WarlockTuning(this._state);
-            var foundSpring = tune.BloodstoneWaives && player.GetSEMan().GetStatusEffects().Any(s => s is BloodWard);
-            var foundChalice = tune.PactHalves && spell.Kind == SpellKind.Pact && Character.GetAllCharacters().Any(c => c != null && c != player && !c.IsDead() && (c.IsPlayer() || c.IsTamed()) && !BaseAI.IsEnemy(player, c) && Vector3.Distance(player.GetCenterPoint(), c.GetCenterPoint()) <= tune.PactRange && ClearPath(player.GetCenterPoint(), c));
-            return ClassMagic.Offering(this._state, spell, player.GetHealth(), foundSpring, foundChalice);
+            var waived = tune.BloodstoneWaives && player.GetSEMan().GetStatusEffects().Any(s => s is BloodWard);
+            var halved = tune.PactHalves && spell.Kind == SpellKind.Pact && Character.GetAllCharacters().Any(c => c != null && c != player && !c.IsDead() && (c.IsPlayer() || c.IsTamed()) && !BaseAI.IsEnemy(player, c) && Vector3.Distance(player.GetCenterPoint(), c.GetCenterPoint()) <= tune.PactRange && ClearPath(player.GetCenterPoint(), c));
+            return ClassMagic.Offering(this._state, spell, player.GetHealth(), waived, halved);
         }
 
         private MartialCombat _martial = new MartialCombat();
