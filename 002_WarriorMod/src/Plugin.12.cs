@@ -364,7 +364,7 @@ namespace Warrior.Mod
         internal float SpellEitrCost(ClassSpell spell)
         {
             var cost = ClassMagic.EitrCost(this._state, spell);
-            if (spell.ClassId != "warlock" || !this._state.Has("w_arc_tithe") || (UnityEngine.Object)this._player == (UnityEngine.Object)null) return cost;
+            if (spell.ClassId != "warlock" || !this._state.Has("w_arc_tithe") || this._player == null) return cost;
             // The tithe discount needs at least two summons out: a cost of 20 becomes 17.
             if (BloodSummons(_player) < 2) return cost;
             return cost * 0.85f;
