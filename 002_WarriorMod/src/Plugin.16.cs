@@ -748,7 +748,8 @@ public sealed partial class Plugin : BaseUnityPlugin
             }
 
             // Building damage uses the lower of the siege tier and the structure's own zone tier;
-            // slot 12 raiders count as heavy only for hits with blunt damage.
+            // a slot 12 raider (the commander) counts as heavy only for hits with generic damage,
+            // which is what its storm strike deals.
             int zone = Math.Min(state.Tier, SiegeTier(__instance.transform.position));
             float demanded = hit.GetTotalDamage();
             bool heavy = hit.m_damage.m_damage > 0f && source.GetInt(SiegeSlot, 0) == 12;
