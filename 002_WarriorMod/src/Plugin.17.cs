@@ -246,8 +246,8 @@ public sealed partial class Plugin : BaseUnityPlugin
                 || player.InCutscene()) return;
             var airborne = !player.IsOnGround() && !player.IsSwimming();
             var victimStaggered = __instance.IsStaggering();
-            // A victim counts as being executed when its health fraction is below GatherSkill.
-            var execution = __instance.GetHealthPercentage() < GatherSkill;
+            // A victim counts as being executed when its health fraction is below 0.25.
+            var execution = __instance.GetHealthPercentage() < 0.25f;
             // A dot product below -0.5 means the attacker is more than 120 degrees from the
             // victim's facing, that is, behind it.
             var behind = Vector3.Dot(__instance.transform.forward, (player.transform.position - __instance.transform.position).normalized) < -0.5f;
