@@ -483,9 +483,9 @@ public sealed partial class Plugin : BaseUnityPlugin
                             m_point = target.GetCenterPoint(),
                             m_dir = (target.transform.position - caster.transform.position).normalized,
                             m_backstabBonus = 1f };
-                        // Siphon damage is pierce clamped between 0 and VfxReach; a negative power
+                        // Siphon damage is pierce clamped between 0 and 80; a negative power
                         // deals nothing.
-                        hit.m_damage.m_pierce = Mathf.Clamp(power, 0f, VfxReach);
+                        hit.m_damage.m_pierce = Mathf.Clamp(power, 0f, 80f);
                         hit.SetAttacker(caster);
                         // Healing is worked out from the health lost through this hit, so a
                         // blocked, dodged or resisted siphon heals less or nothing.
