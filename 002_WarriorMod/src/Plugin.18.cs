@@ -62,7 +62,7 @@ public sealed partial class Plugin : BaseUnityPlugin
     {
         public Plugin plugin; public RectTransform content;
         public float y; public bool active; public ClassDefinition definition;
-        internal float AddParagraph(string name,string value,float size,Color color){TMP_Text label=plugin.Text(content,name,value,0f,y,498f,ClassAccessGraceSeconds,size,plugin._bodySkin,color,TextAlignmentOptions.TopLeft);label.ForceMeshUpdate();float height=Mathf.Max(26f,label.GetPreferredValues(value,498f,0f).y+5f);label.rectTransform.sizeDelta=new Vector2(498f,height);y+=height+12f;return height;}
+        internal float AddParagraph(string name,string value,float size,Color color){TMP_Text label=plugin.Text(content,name,value,0f,y,498f,30f,size,plugin._bodySkin,color,TextAlignmentOptions.TopLeft);label.ForceMeshUpdate();float height=Mathf.Max(26f,label.GetPreferredValues(value,498f,0f).y+5f);label.rectTransform.sizeDelta=new Vector2(498f,height);y+=height+12f;return height;}
         internal void Choose()=>plugin.TakeOath(definition);
     }
     [StructLayout(LayoutKind.Auto)]
