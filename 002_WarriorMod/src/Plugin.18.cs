@@ -179,7 +179,7 @@ public sealed partial class Plugin : BaseUnityPlugin
         {
             Progression state = ActiveState(___m_character, "warlock");
             if (state != null && state.Has("w_arc_share") && Instance.BloodSummons((Player)___m_character) > 0)
-                eitrMultiplier *= FlightGlowIntensity;
+                eitrMultiplier *= 1.1f;
         }
     }
 
