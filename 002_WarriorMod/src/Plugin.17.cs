@@ -129,10 +129,10 @@ public sealed partial class Plugin : BaseUnityPlugin
         private static void Postfix(Humanoid __instance, HitData hit, Character attacker, bool __result, float __state)
         {
             var state = VikingState(__instance);
-            var incomingDamage = __state - hit.GetTotalBlockableDamage();
+            var blockedDamage = __state - hit.GetTotalBlockableDamage();
             // Block skills fire only on a successful block of real enemy damage while the blocker
             // still has stamina and is not staggering.
-            if (state == null || !__result || incomingDamage <= 0f || !EnemyHit(__instance, attacker)
+            if (state == null || !__result || blockedDamage <= 0f || !EnemyHit(__instance, attacker)
                 || !__instance.HaveStamina() || __instance.IsStaggering()) return;
             var plugin = Instance!;
             var player = (Player)__instance;
@@ -151,7 +151,7 @@ public sealed partial class Plugin : BaseUnityPlugin
             {
                 // The rebuke burst is a share of the blocked damage capped at RebukeCap; e.g. 30
                 // blocked at fraction 0.5 with cap 10 gives 10.
-                var burst = Mathf.Min(tuning.RebukeCap, incomingDamage * tuning.RebukeFraction);
+                var burst = Mathf.Min(tuning.RebukeCap, blockedDamage * tuning.RebukeFraction);
                 plugin.DealBonusHit(player, attacker, burst, false);
                 // The shatter splash goes to the single closest other enemy within 3 m of the
                 // attacker that has a clear path, at half the burst.
