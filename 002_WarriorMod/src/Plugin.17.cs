@@ -21,11 +21,11 @@ public sealed partial class Plugin : BaseUnityPlugin
         {
             foreach (var character in Character.GetAllCharacters())
             {
-                var view = character.GetComponent<ZNetView>()?.GetZDO();
+                var zdo = character.GetComponent<ZNetView>()?.GetZDO();
                 // Only raiders linked to a siege anchor in slot 12 are renamed, with
                 // CommanderLevel - 1 stars; level 1 gets a bare name.
-                if (view != null && !view.GetZDOID(SiegeAnchor).IsNone() && view.GetInt(SiegeSlot) == 12
-                    && RaiderState(view) is { } state)
+                if (zdo != null && !zdo.GetZDOID(SiegeAnchor).IsNone() && zdo.GetInt(SiegeSlot) == 12
+                    && RaiderState(zdo) is { } state)
                     character.m_name = state.Band.CommanderName + " " + new string('★', state.CommanderLevel - 1);
             }
         }
