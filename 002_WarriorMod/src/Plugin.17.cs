@@ -504,14 +504,14 @@ public sealed partial class Plugin : BaseUnityPlugin
     {
         private static void Postfix(Character ___m_character, ref HitData hitData)
         {
-            var view = ___m_character.GetComponent<ZNetView>()?.GetZDO();
-            if (view == null) return;
+            var zdo = ___m_character.GetComponent<ZNetView>()?.GetZDO();
+            if (zdo == null) return;
             if (IsBloodSummon(___m_character))
-                hitData.ApplyModifier(view.GetFloat(SummonPower, 0.2f));
+                hitData.ApplyModifier(zdo.GetFloat(SummonPower, 0.2f));
             // Le ZDO est la source unique du malus; chaque coup passe donc par le
             // même chemin multijoueur, sans aucun état côté client.
-            if (view.GetLong(CurseExpiry, 0L) > BloodTime)
-                hitData.ApplyModifier(Mathf.Clamp(view.GetFloat(CursePower,
+            if (zdo.GetLong(CurseExpiry, 0L) > BloodTime)
+                hitData.ApplyModifier(Mathf.Clamp(zdo.GetFloat(CursePower,
                     ___m_character.IsBoss() ? 0.9f : 0.8f), 0.4f, 1f));
         }
     }
