@@ -700,11 +700,11 @@ public sealed partial class Plugin : BaseUnityPlugin
         private static bool Prefix(Character __instance)
         {
             if (!IsSiegeRaider(__instance)) return true;
-            ZDO ZDO = __instance.GetComponent<ZNetView>().GetZDO();
-            SiegeState state = RaiderState(ZDO);
+            ZDO zdo = __instance.GetComponent<ZNetView>().GetZDO();
+            SiegeState state = RaiderState(zdo);
             // Raiders heal and take injuries only while their siege is active, unpaused, not
             // resuming and occupied, so an empty base cannot be worn down or let them recover.
-            return state != null && state.Active && !state.Paused && state.Resume <= 0f && RaiderOccupied(ZDO);
+            return state != null && state.Active && !state.Paused && state.Resume <= 0f && RaiderOccupied(zdo);
         }
     }
     
@@ -714,9 +714,9 @@ public sealed partial class Plugin : BaseUnityPlugin
         private static bool Prefix(Character __instance)
         {
             if (!IsSiegeRaider(__instance)) return true;
-            ZDO ZDO = __instance.GetComponent<ZNetView>().GetZDO();
-            SiegeState state = RaiderState(ZDO);
-            return state != null && state.Active && !state.Paused && state.Resume <= 0f && RaiderOccupied(ZDO);
+            ZDO zdo = __instance.GetComponent<ZNetView>().GetZDO();
+            SiegeState state = RaiderState(zdo);
+            return state != null && state.Active && !state.Paused && state.Resume <= 0f && RaiderOccupied(zdo);
         }
     }
 
