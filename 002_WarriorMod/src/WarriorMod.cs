@@ -300,8 +300,8 @@ namespace Warrior.Mod
         {
             // Stages below 2 spawn nothing.
             if (s.Stage < 2) return;
-            var owner = _view.GetZDO();
-            var commanderZdo = ZDOMan.instance.GetZDO(owner.GetZDOID("oathbound.siege.member12"));
+            var anchor = _view.GetZDO();
+            var commanderZdo = ZDOMan.instance.GetZDO(anchor.GetZDOID("oathbound.siege.member12"));
             if (commanderZdo != null && commanderZdo.GetString("oathbound.siege.run", "") == s.Run)
                 // ZDOVars.s_health alone may be a stale creation-time ZDO. If this
                 // unload/teleport path skips Character.Save, keep the last session value.
@@ -330,7 +330,7 @@ namespace Warrior.Mod
                 // one. For example, i=12 maps to slot 13.
                 int slot = i < 12 ? i : i + 1;
 
-                var prior = ZDOMan.instance.GetZDO(owner.GetZDOID("oathbound.siege.member" + slot));
+                var prior = ZDOMan.instance.GetZDO(anchor.GetZDOID("oathbound.siege.member" + slot));
                 if (prior != null && prior.GetString("oathbound.siege.run", "") == s.Run) continue;
 
                 // A previous run's stale id must not keep a real member dead across future runs.
