@@ -389,7 +389,7 @@ namespace Warrior.Mod
                 p.y = h + 1;
                 var near = new List<Piece>();
                 Piece.GetAllPiecesInRadius(p, 5f, near);
-                if (near.Any(piecePlacedByPlayer => piecePlacedByPlayer.IsPlacedByPlayer())) continue;
+                if (near.Any(piece => piece.IsPlacedByPlayer())) continue;
                 if (Physics.CheckSphere(p, 0.6f, LayerMask.GetMask("piece", "Default", "static_solid"))) continue;
                 at = p;
                 placed = true;
