@@ -201,7 +201,7 @@ public sealed partial class Plugin : BaseUnityPlugin
             if (__instance != Player.m_localPlayer || item == null || Instance == null) return true;
             // Equipment being loaded for this player skips the class check, so gear already worn
             // is restored as it was.
-            if (LoadingEquipment.Contains((Player)(object)__instance)) return true;
+            if (LoadingEquipment.Contains((Player)__instance)) return true;
             Instance.EnsurePlayer((Player)__instance);
             // If class data failed to load, every item is allowed rather than blocking all
             // equipment.
@@ -217,7 +217,7 @@ public sealed partial class Plugin : BaseUnityPlugin
         {
             // Classes are discovered only when the equip succeeded and the item is actually worn.
             if (__result && __instance == Player.m_localPlayer && item != null && item.m_equipped)
-                Instance?.DiscoverEquippedClasses((Player)(object)__instance);
+                Instance?.DiscoverEquippedClasses((Player)__instance);
         }
     }
     [HarmonyPatch(typeof(SEMan), nameof(SEMan.ModifyAttack))]
