@@ -49,8 +49,7 @@ internal static class DragonWhelpPrefab
             // text.
             if (_reported) return;
             _reported = true;
-            Plugin plugin = Plugin.Instance;
-            plugin?.StonePrefabError("Oathbound could not register the Dragonsworn whelp prefab; summoning will wait for registration to succeed. " + exception);
+            Plugin.Instance?.StonePrefabError("Oathbound could not register the Dragonsworn whelp prefab; summoning will wait for registration to succeed. " + exception);
         }
     }
 
