@@ -9,7 +9,7 @@ namespace Warrior.Mod;
 public sealed class TreeNavigation:MonoBehaviour,IBeginDragHandler,IDragHandler,IEndDragHandler,IScrollHandler
 {
     public RectTransform Content;public Action Changed;public bool Dragging{get;private set;}
-    public float Zoom{get;private set;}=.24f;public const float Minimum=.24f;
+    public float Zoom{get;private set;}=Minimum;public const float Minimum=.24f;
     public void Centre(){SetZoom(Minimum);Content.anchoredPosition=Vector2.zero;Changed?.Invoke();}
     /// <summary>
     /// Position is rescaled by the zoom ratio so the view keeps the same content centred, then
