@@ -275,7 +275,7 @@ public sealed partial class Plugin : BaseUnityPlugin
             // Reach is measured only for the highlander and is 0 for every other class.
             float reach = p.ClassId == "highlander" ? Vector3.Distance(player.transform.position, __instance.transform.position) : 0f;
             string who = __instance.GetZDOID().ToString();
-            float chain = m._martial.ExecuteLine(p, Time.unscaledTime, who);
+            float executeLine = m._martial.ExecuteLine(p, Time.unscaledTime, who);
             var s = m._martial.Strike(p, Time.unscaledTime, who, ambushed, behind, aerial, __instance.GetHealthPercentage(),
                 bleeding, player.GetHealthPercentage(), __instance.IsStaggering(), reach);
             hit.ApplyModifier(s.Multiplier);
@@ -319,7 +319,7 @@ public sealed partial class Plugin : BaseUnityPlugin
                     dealt = hit.GetTotalDamage();
                 }
                 m.CriticalNotice();
-                m.HighlanderHarvest(player, __instance, dealt, s.FearPulse, s.Harvest, chain);
+                m.HighlanderHarvest(player, __instance, dealt, s.FearPulse, s.Harvest, executeLine);
             }
             if (s.Quake)
             {
