@@ -56,15 +56,15 @@ public sealed class DragonWhelp : MonoBehaviour
     {
         // Expected format is "stoop:<userid>:<objectid>:<dive>", all numbers in invariant culture.
         string[] parts = command.Split(':');
-        long id; uint uid;
+        long userId; uint objectId;
         if (parts.Length != 4 || _ai == null || owner.IsDead() || _whelp.GetHealth() <= 0f ||
-            !long.TryParse(parts[1], NumberStyles.Integer, CultureInfo.InvariantCulture, out id) ||
-            !uint.TryParse(parts[2], NumberStyles.Integer, CultureInfo.InvariantCulture, out uid) ||
+            !long.TryParse(parts[1], NumberStyles.Integer, CultureInfo.InvariantCulture, out userId) ||
+            !uint.TryParse(parts[2], NumberStyles.Integer, CultureInfo.InvariantCulture, out objectId) ||
             !float.TryParse(parts[3], NumberStyles.Float, CultureInfo.InvariantCulture, out float dive) ||
             float.IsNaN(dive) || float.IsInfinity(dive)) return;
         // The dive multiplier is held to 1–2, so Breathe deals at most twice the stored damage.
         dive = Mathf.Clamp(dive, 1f, 2f);
-        Character quarry = ZNetScene.instance.FindInstance(new ZDOID(id, uid))?.GetComponent<Character>();
+        Character quarry = ZNetScene.instance.FindInstance(new ZDOID(userId, objectId))?.GetComponent<Character>();
         if (quarry == null || quarry == _whelp || quarry.GetHealth() <= 0f || !BaseAI.IsEnemy(_whelp, quarry) ||
             Vector3.Distance(transform.position, quarry.transform.position) > 70f) return;
         _ai.ResetPatrolPoint(); _ai.SetFollowTarget(owner.gameObject);
