@@ -752,7 +752,7 @@ public sealed partial class Plugin : BaseUnityPlugin
             // which is what its storm strike deals.
             int zone = Math.Min(state.Tier, SiegeTier(__instance.transform.position));
             float demanded = hit.GetTotalDamage();
-            bool heavy = hit.m_damage.m_damage > 0f && source.GetInt(SiegeSlot, 0) == 12;
+            bool heavy = hit.m_damage.m_damage > 0f && source.GetInt(SiegeSlot, 0) == SiegeState.CommanderSlot;
             float allowed = SiegeRules.StructureDamage(zone,
                 __instance.m_health, demanded, heavy);
             // Scaling every damage type by allowed/demanded keeps the mix of types while hitting
@@ -777,7 +777,7 @@ public sealed partial class Plugin : BaseUnityPlugin
                 {
                     return false;
                 }
-                if (source.GetInt(SiegeSlot, 0) == 12)
+                if (source.GetInt(SiegeSlot, 0) == SiegeState.CommanderSlot)
                 {
                     // Slot 12 raiders are capped at 12 plus 12 per tier against characters, e.g.
                     // tier 2 allows at most 36 total damage per hit.
@@ -829,7 +829,7 @@ public sealed partial class Plugin : BaseUnityPlugin
             SiegeState state = RaiderState(zdo);
             if (state == null || state.Stage == 6) return false;
 
-            if (zdo.GetInt(SiegeSlot, 0) == 12)
+            if (zdo.GetInt(SiegeSlot, 0) == SiegeState.CommanderSlot)
             {
                 GameObject coins = ObjectDB.instance.GetItemPrefab("Coins");
                 if (coins) __result.Add(new KeyValuePair<GameObject, int>(coins, SiegeRules.Coins(state.Tier)));

@@ -24,7 +24,7 @@ public sealed partial class Plugin : BaseUnityPlugin
                 var zdo = character.GetComponent<ZNetView>()?.GetZDO();
                 // Only raiders linked to a siege anchor in slot 12 are renamed, with
                 // CommanderLevel - 1 stars; level 1 gets a bare name.
-                if (zdo != null && !zdo.GetZDOID(SiegeAnchor).IsNone() && zdo.GetInt(SiegeSlot) == 12
+                if (zdo != null && !zdo.GetZDOID(SiegeAnchor).IsNone() && zdo.GetInt(SiegeSlot) == SiegeState.CommanderSlot
                     && RaiderState(zdo) is { } state)
                     character.m_name = state.Band.CommanderName + " " + new string('★', state.CommanderLevel - 1);
             }

@@ -52,7 +52,7 @@ namespace Warrior.Mod
                     }
                     _objectives[zdo.m_uid].m_name = $"{state.Band.Name} — {(state.Paused ? "Siege suspended" : state.Stage == 4 ? $"Defeat {state.Band.CommanderName}" : "Defend outpost")}";
                     // Thirty member slots, 0 to 29; slot 12 holds the commander.
-                    for (var i = 0; i < 30; i++)
+                    for (var i = 0; i < SiegeState.SlotCount; i++)
                     {
                         var id = zdo.GetZDOID($"oathbound.siege.member{i}");
                         var member = ZDOMan.instance.GetZDO(id);
@@ -61,7 +61,7 @@ namespace Warrior.Mod
                         // skipped.
                         if (member == null || member.GetString("oathbound.siege.run") != state.Run || member.GetFloat(ZDOVars.s_health, 1f) <= 0f || (state.Dead & (1 << i)) != 0) continue;
                         enemies.Add(id);
-                        var commander = i == 12;
+                        var commander = i == SiegeState.CommanderSlot;
                         if (commander) _commanders.Add(id);
                         if (!_enemies.TryGetValue(id, out var pin))
                             _enemies[id] = pin = _map.AddPin(member.GetPosition(), commander ? Minimap.PinType.Boss : Minimap.PinType.Icon3, commander ? state.Band.CommanderName : "", false, false);

@@ -26,7 +26,7 @@ namespace Warrior.Mod
         /// Slot 12 is the commander, so troops skip it: member 13 takes Slots[12], and the index
         /// wraps by Slots.Length.
         /// </summary>
-        internal string PrefabFor(int member) => Slots[(member < 12 ? member : member - 1) % Slots.Length];
+        internal string PrefabFor(int member) => Slots[(member < SiegeState.CommanderSlot ? member : member - 1) % Slots.Length];
         private static readonly Dictionary<string, SiegeRoster> Cache = new();
         private static bool CombatPrefab(string name) => ZNetScene.instance.GetPrefab(name)?.GetComponent<MonsterAI>() != null;
 
@@ -53,7 +53,7 @@ namespace Warrior.Mod
             }
             // Below 30 rows fits slots 0–29 minus the commander slot; otherwise ten copies of the
             // tier's default troop are used.
-            Available = source != null && rows.Count > 0 && rows.Count < 30 && rows.All(CombatPrefab) && CombatPrefab(band.Commander);
+            Available = source != null && rows.Count > 0 && rows.Count < SiegeState.SlotCount && rows.All(CombatPrefab) && CombatPrefab(band.Commander);
             if (!Available)
             {
                 rows.Clear();

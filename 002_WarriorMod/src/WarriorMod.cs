@@ -146,7 +146,7 @@ namespace Warrior.Mod
             var slot = zdo.GetInt("oathbound.siege.slot", -1);
             // Slots range from 0 to 29, and the anchor must still map that slot to this exact ZDO.
             // Stale or duplicate raiders are ignored.
-            if (slot < 0 || slot >= 30 || _view.GetZDO().GetZDOID("oathbound.siege.member" + slot) != id) return;
+            if (slot < 0 || slot >= SiegeState.SlotCount || _view.GetZDO().GetZDOID("oathbound.siege.member" + slot) != id) return;
             if (dead) s.RecordDeath(slot); else s.Progress(10f);
             Save(s);
         }
@@ -313,7 +313,7 @@ namespace Warrior.Mod
                 // Retry independently of the editable support-group cadence. If the
                 // authenticated member ZDO disappeared while this owner was unloaded,
                 // do not touch live support as a side-effect of recovering it.
-                TryMember(s, 12);
+                TryMember(s, SiegeState.CommanderSlot);
                 return;
             }
             var roster = SiegeRoster.For(s);
@@ -328,7 +328,7 @@ namespace Warrior.Mod
             {
                 // Slot 12 is reserved for the commander, so support indices from 12 up shift by
                 // one. For example, i=12 maps to slot 13.
-                int slot = i < 12 ? i : i + 1;
+                int slot = i < SiegeState.CommanderSlot ? i : i + 1;
 
                 var prior = ZDOMan.instance.GetZDO(anchor.GetZDOID("oathbound.siege.member" + slot));
                 if (prior != null && prior.GetString("oathbound.siege.run", "") == s.Run) continue;
@@ -342,28 +342,28 @@ namespace Warrior.Mod
             }
             s.SpawnFailures = SiegeRules.NextSpawnFailures(s.SpawnFailures, attempted, spawnedNow > 0);
             // After 120 consecutive failed passes the siege ends as not held.
-            if (s.SpawnFailures >= 120) s.End(false);
+            if (s.SpawnFailures >= SiegeRules.MaximumSpawnFailures) s.End(false);
         }
 
         private bool TryMember(SiegeState s, int slot)
         {
             if (TrySpawn(s, slot))
             {
-                if (slot == 12) s.CommanderSpawnFailures = 0; else s.SpawnFailures = 0;
+                if (slot == SiegeState.CommanderSlot) s.CommanderSpawnFailures = 0; else s.SpawnFailures = 0;
                 return true;
             }
-            if (slot == 12)
+            if (slot == SiegeState.CommanderSlot)
             {
                 // Capped at 120. A warning is logged on the first failure and on every 15th.
-                s.CommanderSpawnFailures = Math.Min(120, s.CommanderSpawnFailures + 1);
+                s.CommanderSpawnFailures = Math.Min(SiegeRules.MaximumSpawnFailures, s.CommanderSpawnFailures + 1);
                 if (s.CommanderSpawnFailures == 1 || s.CommanderSpawnFailures % 15 == 0)
                     ZLog.LogWarning($"Oathbound chieftain spawn blocked for run {s.Run} (attempt {s.CommanderSpawnFailures})");
-                if (s.CommanderSpawnFailures >= 120) s.End(false);
+                if (s.CommanderSpawnFailures >= SiegeRules.MaximumSpawnFailures) s.End(false);
             }
             else
             {
                 s.SpawnFailures = SiegeRules.NextSpawnFailures(s.SpawnFailures, true, false);
-                if (s.SpawnFailures >= 120) s.End(false);
+                if (s.SpawnFailures >= SiegeRules.MaximumSpawnFailures) s.End(false);
             }
             return false;
         }
@@ -371,13 +371,13 @@ namespace Warrior.Mod
         internal bool TrySpawn(SiegeState s, int slot)
         {
             var roster = SiegeRoster.For(s);
-            var prefab = ZNetScene.instance.GetPrefab(slot == 12 ? roster.Commander : roster.PrefabFor(slot));
+            var prefab = ZNetScene.instance.GetPrefab(slot == SiegeState.CommanderSlot ? roster.Commander : roster.PrefabFor(slot));
             if (!prefab) return false;
             Vector3 at = Vector3.zero;
             bool placed = false;
-            int failures = slot == 12 ? s.CommanderSpawnFailures : s.SpawnFailures;
+            int failures = slot == SiegeState.CommanderSlot ? s.CommanderSpawnFailures : s.SpawnFailures;
             // The commander gets twice as many placement probes as support members.
-            int attempts = slot == 12 ? 32 : 16;
+            int attempts = slot == SiegeState.CommanderSlot ? 32 : 16;
             for (int i = 0; i < attempts; ++i)
             {
                 float a = SiegeRules.SpawnAngleDegrees(slot, i, failures, s.Strikes) * Mathf.Deg2Rad;
@@ -404,7 +404,7 @@ namespace Warrior.Mod
             zdo.Set("oathbound.siege.slot", slot);
             // Persistent, so the raider survives zone unload and can still report to its anchor.
             zdo.Persistent = true;
-            if (slot == 12)
+            if (slot == SiegeState.CommanderSlot)
             {
                 raider.SetLevel(s.CommanderLevel);
                 raider.SetMaxHealth(SiegeRules.CommanderHealth(s.Tier));
@@ -490,7 +490,7 @@ namespace Warrior.Mod
             _character.m_faction = Character.Faction.Boss;
             var s = Plugin.RaiderState(_view.GetZDO());
             // Only the owner reapplies the commander's tier max health when slot 12 loads.
-            if (s != null && _view.IsOwner() && _view.GetZDO().GetInt("oathbound.siege.slot", 0) == 12) _character.SetMaxHealth(SiegeRules.CommanderHealth(s.Tier));
+            if (s != null && _view.IsOwner() && _view.GetZDO().GetInt("oathbound.siege.slot", 0) == SiegeState.CommanderSlot) _character.SetMaxHealth(SiegeRules.CommanderHealth(s.Tier));
         }
 
         private void OnDestroy() { if (!_id.IsNone()) Plugin.RememberRaider(_id); }
@@ -535,7 +535,7 @@ namespace Warrior.Mod
         internal StaticTarget Objective()
         {
             // The commander has no structure objective.
-            if (_view.GetZDO().GetInt("oathbound.siege.slot", 0) == 12) return null;
+            if (_view.GetZDO().GetInt("oathbound.siege.slot", 0) == SiegeState.CommanderSlot) return null;
             var core = ZNetScene.instance.FindInstance(_view.GetZDO().GetZDOID("oathbound.siege.anchor"));
             if (!core) return null;
             var to = core.transform.position + Vector3.up - transform.position - Vector3.up;
